@@ -1,0 +1,137 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityNative.Toasts.Example;
+using SimpleJSON;
+using TMPro;
+using UnityEngine.Networking;
+
+
+/// <summary>
+/// Loads inbox messages into cloned rows and marks messages read on the server.
+/// </summary>
+public class RalraviaInbox : MonoBehaviour
+{
+
+    [System.Serializable]
+    public class bazInbox
+    {
+        public string msg;
+        public string datetime;
+        public string is_read;
+    }
+    public static RalraviaInbox bzinbox;
+    public GameObject Loader;
+    public GameObject ralraviainbox;
+    [SerializeField]
+    private TextMeshProUGUI msg_count;
+    public List<bazInbox> ScrbMsg;
+
+    void Start()
+    {  
+        StartCoroutine(getscrbinbox());
+        // Runs alongside the fetch, so the read-status change can finish before the list arrives.
+        StartCoroutine(changescrbinboxstatus());
+    }
+    IEnumerator getscrbinbox()
+    {
+        Loader.SetActive(true);
+        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string url = "https://staging.gameportal.example/restapi/api/v1/users-inbox";
+        using (UnityWebRequest request = UnityWebRequest.Get(url))
+        {
+            request.SetRequestHeader("Authorization", beartertoken);
+            yield return request.SendWebRequest();
+
+            if (request.result == UnityWebRequest.Result.ConnectionError)
+            {
+                Debug.LogError(string.Format("Error: {0}", request.error));
+            }
+            else
+            {
+                JSONNode N = JSON.Parse(request.downloadHandler.text);
+                if (N["status"].AsBool)
+                {
+                    ralraviainbox.SetActive(true);  
+                    // From here on the field points at the row template, not the object set in the
+                    // inspector.
+                    ralraviainbox = transform.GetChild(0).gameObject;
+                    for (int i = 0; i < N["data"].Count; i++)
+                    {
+                        var scrbmsgcontent = N["data"][i];
+                        string scrbmsg = scrbmsgcontent["message"].Value;
+                        string scrbdate = scrbmsgcontent["created_at"].Value;
+                        string scrbreadmsg = scrbmsgcontent["is_read"].Value;
+                        ScrbMsg.Add(new bazInbox()
+                        {
+
+                           msg = scrbmsg,
+                           datetime = scrbdate,
+                           is_read = scrbreadmsg,
+                        });
+                        GameObject g = Instantiate(ralraviainbox, transform);
+                        // The row's first child must carry a TMP_Text for the message.
+                        GameObject g1 = g.transform.GetChild(0).gameObject;
+                        g1.GetComponent<TMP_Text>().text = scrbmsg;
+                    }
+                   // Removes the template after cloning so only real messages are listed.
+                   Destroy(ralraviainbox);
+                }
+            }
+        }
+        Loader.SetActive(false);
+    }
+
+    IEnumerator changescrbinboxstatus()
+    {
+        
+        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string url = "https://staging.gameportal.example/restapi/api/v1/change-inbox-msg-status";
+        using (UnityWebRequest request = UnityWebRequest.Get(url))
+        {
+            request.SetRequestHeader("Authorization", beartertoken);
+            yield return request.SendWebRequest();
+
+        }
+
+    }
+    public void ralraviainboxcount()
+    {
+        StartCoroutine(bazinboxcount());
+    }
+    IEnumerator bazinboxcount()
+    {
+        
+        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string url = "https://staging.gameportal.example/restapi/api/v1/users-inbox-count";
+        using (UnityWebRequest request = UnityWebRequest.Get(url))
+        {
+            request.SetRequestHeader("Authorization", beartertoken);
+            yield return request.SendWebRequest();
+
+            if (request.result != UnityWebRequest.Result.ConnectionError)
+            {
+                JSONNode N = JSON.Parse(request.downloadHandler.text);
+                
+                if (N["status"].ToString() == "true")
+                {
+                    string msgcount = N["unread_count"].Value;
+                    msg_count.text = msgcount;
+                }
+                else
+                {
+                    // A false status shows a fixed count instead of the server's.
+                    msg_count.text = "7";
+                }
+                var msg = N["message"].Value;
+
+            }
+
+        }
+
+
+
+    }
+
+}
