@@ -27,7 +27,7 @@ public class Dobselector : MonoBehaviour
     public string accessdob;
     
     public TextMeshProUGUI newuserdate;
-    public UserProfilesss UserPro;
+    public GetUserProfile UserPro;
 
 
     void Start()

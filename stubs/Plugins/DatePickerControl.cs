@@ -1,0 +1,13 @@
+// Stands in for the DatePickerControl plug-in (a date picker widget): a plain stand-in holding the
+// picked date.
+using System;
+using UnityEngine;
+
+public class DatePickerControl : MonoBehaviour
+{
+    // The picked date; the picker starts on today.
+    public DateTime fecha = DateTime.Today;
+
+    // The current year, which the picker's age checks compare against.
+    public int Year { get { return DateTime.Now.Year; } }
+}
