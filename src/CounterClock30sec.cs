@@ -9,6 +9,11 @@ public class CounterClock30sec: LoginForm
 	public float damage;
 	public GameObject OTPresend;
 
+	void Awake()
+	{
+		Clock30 = this;
+	}
+
 	// Use this for initialization
 	void Start()
 	{

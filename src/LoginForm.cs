@@ -436,7 +436,7 @@ public class LoginForm : MonoBehaviour
                         JSONNode node = JSON.Parse(request.downloadHandler.text);
                         if (node["status"].ToString() == "true")
                         {
-                            CounterClock30sec cs = new CounterClock30sec();
+                            CounterClock30sec cs = CounterClock30sec.Clock30;
                             cs.restartstartClock();
                             string msg = "OTP resend on your number :" + mobile.text;
                             UnityNativeToastsHelper.ShowLongToast(msg);

@@ -15,6 +15,11 @@ public class SampleWebView : MonoBehaviour
     public GameObject RazorPayPaymentPanel, Loader;
     public TMP_InputField payableamount;
 
+    void Awake()
+    {
+        swb = this;
+    }
+
     public void webviewdisplay()
     {
         StartCoroutine(Startss());

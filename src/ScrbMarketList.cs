@@ -62,6 +62,10 @@ public class ScrbMarketList : MonoBehaviour
     public List<SMLeaderBoard> ScrbLeaderBoardList;
     public List<SMarkets> ScrbMarketlist;
     public List<ScrbBanners> ScrbBannerslist;
+    void Awake()
+    {
+        scrmb = this;
+    }
     void Start()
     {
         if(PlayerPrefs.GetString("gotoScrMlist")=="Mylist"){

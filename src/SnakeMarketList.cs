@@ -11,9 +11,6 @@ using SimpleJSON;
 using UnityNative.Toasts.Example;
 public class SnakeMarketList : MonoBehaviour
 {
-    /// <summary>
-    /// Static field; nothing in this class assigns it.
-    /// </summary>
     public static SnakeMarketList snkmb;
     public GameObject ScrabbleMarketpanel;
     public GameObject SnkMarketpanel;
@@ -70,6 +67,10 @@ public class SnakeMarketList : MonoBehaviour
     public List<SMarkets> SnkMarketlist;
     public List<SnkBanners> SnkBannerslist;
 
+    private void Awake()
+    {
+        snkmb = this;
+    }
     private void Start()
     {
         // The list is loaded on start only when another scene set this flag. The flag is then
