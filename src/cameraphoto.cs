@@ -34,7 +34,7 @@ public class cameraphoto : MonoBehaviour
                 myFirstSprite = sprite;
                 image.sprite = sprite;
                 ImageUploader.Initialize()
-                    .SetUrl("test-user-profile-pic")
+                    .SetUrl(RootBazConstants.baseurl + "test-user-profile-pic")
                     .SetTexture(texture)
                     .SetFieldName("image")
                     .SetFileName("warrior")

@@ -57,7 +57,7 @@ public class takephotogalary : MonoBehaviour {
 
 				ImageUploader
 				.Initialize()
-				.SetUrl("test-user-profile-pic")
+				.SetUrl(RootBazConstants.baseurl + "test-user-profile-pic")
 				.SetTexture(texture)
 				.SetFieldName("image")
 				.SetFileName("warrior")
