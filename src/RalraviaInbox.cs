@@ -121,8 +121,7 @@ public class RalraviaInbox : MonoBehaviour
                 }
                 else
                 {
-                    // A false status shows a fixed count instead of the server's.
-                    msg_count.text = "7";
+                    msg_count.text = "0";
                 }
                 var msg = N["message"].Value;
 
