@@ -54,7 +54,6 @@ public class ScrbHistory : MonoBehaviour
         StartCoroutine(loadimage());
         playernickname.text = PlayerPrefs.GetString("nickname");
         StartCoroutine(getscrbHistory());
-        StartCoroutine(gettest());
     }
 
     IEnumerator gettest()
@@ -271,6 +270,7 @@ public class ScrbHistory : MonoBehaviour
                 Destroy(scrbprefab);
             }
         }
+        yield return gettest();
         GraphSetup();
         Loader.SetActive(false);
     }
