@@ -240,8 +240,8 @@ public class SnakeResultList : MonoBehaviour
 
 
     /// <summary>
-    /// Filtered load; its parameters hide the fields of the same names. Unlike the unfiltered load,
-    /// the Winnerslist removal and the market icon load happen only for closed markets.
+    /// Filtered load; its parameters hide the fields of the same names. As in the unfiltered load,
+    /// the Winnerslist removal and the market icon load happen for every market.
     /// </summary>
     IEnumerator getscrbresultwithpara(string fromDt, string ToDate, string option)
     {
@@ -350,7 +350,7 @@ public class SnakeResultList : MonoBehaviour
                             f5.transform.GetChild(2).GetComponent<TMP_Text>().text = PlayerScore;
                             f5.transform.GetChild(3).GetComponent<TMP_Text>().text = PlayerReward;
                         }
-
+                    }
 
 
 
@@ -368,7 +368,6 @@ public class SnakeResultList : MonoBehaviour
 
 
 
-                    }
                 }
                 Destroy(Snkhistorytab);
             }

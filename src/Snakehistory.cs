@@ -24,20 +24,19 @@ public class SnakeHistory : MonoBehaviour
     void Start()
     {
 
-        // These three coroutines run side by side and finish in any order; only the history
-        // request calls GraphSetup when it is done.
+        // These two coroutines run side by side and finish in any order; the history request
+        // then fetches the graph and calls GraphSetup when it is done.
         StartCoroutine(loadimage());
 
         playernickname.text = PlayerPrefs.GetString("nickname");
         StartCoroutine(getsnkHistory());
 
-        StartCoroutine(gettest());
 
        
     }
     /// <summary>
-    /// Fills ScrbGraph with date and score pairs and xy with axis labels. Nothing waits for it, so
-    /// GraphSetup may read these lists before this request has answered.
+    /// Fills ScrbGraph with date and score pairs and xy with axis labels. The history load waits for
+    /// it, so GraphSetup reads these lists after this request has answered.
     /// </summary>
     IEnumerator gettest()
     {
@@ -291,7 +290,8 @@ public class SnakeHistory : MonoBehaviour
             }
         }
         // This runs after the history request, even on a connection error, so the loader is always
-        // cleared, but the graph depends on gettest having finished by then.
+        // cleared, once gettest has finished.
+        yield return gettest();
         GraphSetup();
         Loader.SetActive(false);
 

@@ -46,6 +46,11 @@ namespace UnityEngine
         // (WaitForEndOfFrame, destroys, a pending scene load).
         public static void Frame()
         {
+            if (appPaused) return; // a paused player runs no frames until it resumes
+            // Destroys queued between frames (by a command) belong to the frame that ended before it.
+            foreach (Object o in pendingDestroy.ToArray()) DestroyNow(o);
+            pendingDestroy.Clear();
+            Cleanup();
             Time.frameCount++;
             keysDown.Clear();
             keysDown.UnionWith(keysPressed);
@@ -99,8 +104,11 @@ namespace UnityEngine
         public static void HoldKey(KeyCode key) { if (keysHeld.Add(key)) keysPressed.Add(key); }
         public static void ReleaseKey(KeyCode key) => keysHeld.Remove(key);
 
+        static bool appPaused;
+
         public static void Pause(bool paused)
         {
+            appPaused = paused;
             foreach (MonoBehaviour b in behaviours.ToArray())
                 if (b.awakened && !b.destroyed && b.gameObject.activeInHierarchy) Send(b, "OnApplicationPause", paused);
         }
@@ -136,6 +144,7 @@ namespace UnityEngine
             Time.frameCount = 0;
             lock (output) output.Clear();
             QuitRequested = false;
+            appPaused = false;
             PlayerPrefs.Forget();
             AssetBundle.UnloadAll();
         }
