@@ -99,18 +99,7 @@ public static class PortalScrabble
         Ui.Set(sh, "ScrbMarketHistory", new List<ScrbHistory.SMHistory>());
         Ui.Set(sh, "ScrbGraph", new List<ScrbHistory.SMGraph>());
 
-        var graph = Ui.Obj("scrbGraph", panel);
-        var chart = Ui.Add<LineChart>(graph);
-        for (var i = 1; i <= 6; i++)
-        {
-            Ui.Text("Text Date(" + i + ")", graph);
-            Ui.Text("Text Score(" + i + ")", graph);
-            var circle = Ui.Image("Circle (" + i + ")", graph);
-            circle.sprite = Ui.Sprite("circle");
-            circle.transform.position = new Vector3(i * 100, 0, 0);
-            chart.allPoint.Add(circle.GetComponent<RectTransform>());
-        }
-        Ui.Set(chart, "linePrefab", Ui.Image("scrbLine", Ui.Obj("scrbLinePrefab", panel, false)).gameObject);
+        Ui.Graph("scrbGraph", panel, Ui.Image("scrbLine", Ui.Obj("scrbLinePrefab", panel, false)).gameObject);
     }
 
     public static void Wire()

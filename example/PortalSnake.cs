@@ -90,19 +90,7 @@ public static class PortalSnake
         Ui.Set(history, "SnkMarketHistory", new List<SnakeHistory.SMHistory>());
         Ui.Set(history, "ScrbGraph", new List<SnakeHistory.SMGraph>());
 
-        var graph = Ui.Obj("snkLineChart", stats);
-        var points = new List<RectTransform>();
-        for (int i = 1; i <= 6; i++)
-        {
-            Ui.Text("Text Date(" + i + ")", graph);
-            Ui.Text("Text Score(" + i + ")", graph);
-            var circle = Ui.Image("Circle (" + i + ")", graph).GetComponent<RectTransform>();
-            circle.anchoredPosition = new Vector2(100 * i, 0);
-            points.Add(circle);
-        }
-        var chart = Ui.Add<LineChart>(graph);
-        chart.linePrefab = Ui.Image("snkLine", prefabs).gameObject;
-        chart.allPoint = points;
+        Ui.Graph("snkLineChart", stats, Ui.Image("snkLine", prefabs).gameObject);
     }
 
     static void BuildResults(GameObject prefabs)

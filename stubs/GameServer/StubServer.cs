@@ -45,7 +45,6 @@ namespace GameServer
 
         /// <summary>A snapshot of the requests received so far, oldest first.</summary>
         public List<ReceivedRequest> Requests { get { lock (requests) return new List<ReceivedRequest>(requests); } }
-        public void ClearRequests() { lock (requests) requests.Clear(); }
 
         public StubServer(string dataFolder, int port = 0)
         {

@@ -17,7 +17,6 @@ public class WebViewObject : MonoBehaviour
     private bool marginsRelative;
     private int textZoom = 100;
     private int loadSerial;   // a newer LoadURL abandons the page still loading
-    public string Url { get; private set; }
 
     public void Init(Callback cb = null, Callback err = null, Callback httpErr = null, Callback ld = null,
         Callback started = null, Callback hooked = null)
@@ -32,7 +31,6 @@ public class WebViewObject : MonoBehaviour
 
     private IEnumerator Load(string url, int serial)
     {
-        Url = url;
         onStarted?.Invoke(url);
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {

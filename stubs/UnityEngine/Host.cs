@@ -48,9 +48,7 @@ namespace UnityEngine
         {
             if (appPaused) return; // a paused player runs no frames until it resumes
             // Destroys queued between frames (by a command) belong to the frame that ended before it.
-            foreach (Object o in pendingDestroy.ToArray()) DestroyNow(o);
-            pendingDestroy.Clear();
-            Cleanup();
+            DestroyPending();
             Time.frameCount++;
             keysDown.Clear();
             keysDown.UnionWith(keysPressed);
@@ -65,10 +63,7 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToArray())
                 if (!c.done && c.wait is WaitForEndOfFrame) Step(c);
             Time.time += FrameTime;
-            List<Object> doomed = new List<Object>(pendingDestroy);
-            pendingDestroy.Clear();
-            foreach (Object o in doomed) DestroyNow(o);
-            Cleanup();
+            DestroyPending();
             inFlight.RemoveAll(r => r.delivered);
             keysDown.Clear();
             if (pendingScene != null) LoadPendingScene();
@@ -280,6 +275,14 @@ namespace UnityEngine
         {
             if (o == null || pendingDestroy.Exists(x => ReferenceEquals(x, o))) return;
             pendingDestroy.Add(o);
+        }
+
+        static void DestroyPending()
+        {
+            List<Object> doomed = new List<Object>(pendingDestroy);
+            pendingDestroy.Clear();
+            foreach (Object o in doomed) DestroyNow(o);
+            Cleanup();
         }
 
         static void DestroyNow(Object o)
