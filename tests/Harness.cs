@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using GameServer;
 using TMPro;
 using UnityEngine;
@@ -33,6 +35,8 @@ public sealed class Harness : IDisposable
         Environment.SetEnvironmentVariable("NATIVE_CAMERA_PICTURE", null);
         Environment.SetEnvironmentVariable("NATIVE_GALLERY_PICTURE", null);
         EngineHost.Reset();
+        // A new run of the app starts without the bundles an earlier run loaded.
+        ((IDictionary)typeof(AssetbundleDownloader).GetField("loadedassets", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         Scenes.Register();
     }
 
@@ -49,11 +53,17 @@ public sealed class Harness : IDisposable
         EngineHost.RunUntilIdle();
     }
 
-    /// <summary>Boots with a saved token and enters the PIN, as a returning user does, landing on the main page.</summary>
-    public void StartAtMainPage()
+    /// <summary>Boots with a saved token, as a returning user does.</summary>
+    public void StartWithToken()
     {
         PlayerPrefs.SetString("bearertoken", "Bearer test-token");
         Start();
+    }
+
+    /// <summary>Boots with a saved token and enters the PIN, landing on the main page.</summary>
+    public void StartAtMainPage()
+    {
+        StartWithToken();
         Run("set InputVrfPin 1234");
         Run("call LoginForm MPinvrkeypress");
     }
@@ -76,6 +86,8 @@ public sealed class Harness : IDisposable
         if (go.GetComponent<TMP_Text>() is TMP_Text tmp) return tmp.text;
         return go.GetComponent<Text>().text;
     }
+
+    public Sprite Sprite(string path) => Obj(path).GetComponent<Image>().sprite;
 
     public List<string> Output => EngineHost.Output;
 

@@ -14,12 +14,6 @@ public class LoginTests
             "set age true", "set state true", "set conditions true", "call LoginForm AcceptTearmCondition");
     }
 
-    static void StartWithToken(Harness h)
-    {
-        PlayerPrefs.SetString("bearertoken", "Bearer saved-token");
-        h.Start();
-    }
-
     [Fact]
     public void RequestOtpOpensTermsWithTogglesCleared()
     {
@@ -145,12 +139,12 @@ public class LoginTests
     {
         using var h = new Harness();
         h.Answer("check-mpin", "{\"status\": false}");
-        StartWithToken(h);
+        h.StartWithToken();
         Assert.True(h.Active("MPin_Set"));
         h.Run("set inputnewpin 4321", "call LoginForm setNewMpinkeypress");
         var r = Assert.Single(h.Requests("set-mpin"));
         Assert.Equal("4321", r.Form["mpin"]);
-        Assert.Equal("Bearer saved-token", r.Authorization);
+        Assert.Equal("Bearer test-token", r.Authorization);
         Assert.True(h.Active("MpinVerify"));
         Assert.False(h.Active("MPin_Set"));
     }
@@ -161,7 +155,7 @@ public class LoginTests
         using var h = new Harness();
         h.Answer("check-mpin", "{\"status\": false}");
         h.Answer("set-mpin", "{\"status\": false}");
-        StartWithToken(h);
+        h.StartWithToken();
         h.Run("set inputnewpin 12", "call LoginForm SetNewMpin");
         Assert.Equal("Please enter 4 digit PIN", h.Toasts.Last());
         Assert.Empty(h.Requests("set-mpin"));
@@ -175,7 +169,7 @@ public class LoginTests
     public void VerifyPinSavesProfileAndOpensMainPage()
     {
         using var h = new Harness();
-        StartWithToken(h);
+        h.StartWithToken();
         h.Run("set mobile 9876543210", "set otp 123456", "set inputnewpin 1111", "set Inputmpinotp 222222",
             "set age true", "set state true", "set conditions true", "set InputVrfPin 1234", "call LoginForm MPinvrkeypress");
         Assert.Equal("1234", Assert.Single(h.Requests("verify-mpin")).Form["mpin"]);
@@ -200,7 +194,7 @@ public class LoginTests
     {
         using var h = new Harness();
         h.Answer("verify-mpin", "{\"status\": false}");
-        StartWithToken(h);
+        h.StartWithToken();
         h.Run("set InputVrfPin 12", "call LoginForm MPin_vrf");
         Assert.Equal("Please enter 4 digit MPIN", h.Toasts.Last());
         Assert.Empty(h.Requests("verify-mpin"));
@@ -215,9 +209,9 @@ public class LoginTests
     public void ForgottenPinLeadsToSetPin()
     {
         using var h = new Harness();
-        StartWithToken(h);
+        h.StartWithToken();
         h.Run("call LoginForm Sendmpinotp");
-        Assert.Equal("Bearer saved-token", Assert.Single(h.Requests("forget-mpin")).Authorization);
+        Assert.Equal("Bearer test-token", Assert.Single(h.Requests("forget-mpin")).Authorization);
         Assert.True(h.Active("MPin_frgOtp"));
         Assert.False(h.Active("MpinVerify"));
         h.Run("set Inputmpinotp 123456", "call LoginForm verifyMpinotpkeypress");
@@ -231,7 +225,7 @@ public class LoginTests
     {
         using var h = new Harness();
         h.Answer("verify-forget-mpin", "{\"status\": false}");
-        StartWithToken(h);
+        h.StartWithToken();
         h.Run("call LoginForm Sendmpinotp", "set Inputmpinotp 000000", "call LoginForm verifyMpinotp");
         Assert.Equal("Otp not match. Please enter valid OTP!", h.Toasts.Last());
         Assert.True(h.Active("MPin_frgOtp"));
@@ -246,8 +240,8 @@ public class LoginTests
         using var h = new Harness();
         PlayerPrefs.SetString("walletbalance", balance);
         PlayerPrefs.SetString("nickname", nickname);
-        StartWithToken(h);
-        Assert.Equal("Bearer saved-token", Assert.Single(h.Requests("validate-token")).Authorization);
+        h.StartWithToken();
+        Assert.Equal("Bearer test-token", Assert.Single(h.Requests("validate-token")).Authorization);
         foreach (var text in new[] { "walletbalancebtn", "walletbalancebtn2", "walletbalScrab", "walletbalSnake" })
             Assert.Equal(shownBalance, h.Text(text));
         Assert.Equal(shownName, h.Text("Nickname"));
@@ -266,7 +260,7 @@ public class LoginTests
         using var h = new Harness();
         PlayerPrefs.SetString("redirectmarketgame", game);
         PlayerPrefs.SetString("redirectmarketgamedatetime", DateTime.Now.AddSeconds(-secondsAgo).ToString("o"));
-        StartWithToken(h);
+        h.StartWithToken();
         Assert.True(h.Active(opens));
         if (marketList != null)
         {
@@ -282,7 +276,7 @@ public class LoginTests
         using var h = new Harness();
         h.Answer("validate-token", "{\"status\": false}");
         PlayerPrefs.SetString("nickname", "Bob");
-        StartWithToken(h);
+        h.StartWithToken();
         Assert.Equal("", PlayerPrefs.GetString("bearertoken"));
         Assert.Equal("", PlayerPrefs.GetString("nickname"));
         Assert.True(h.Active("MobileInput"));

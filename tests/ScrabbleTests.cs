@@ -1,7 +1,5 @@
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,12 +16,6 @@ public class ScrabbleTests
     const string Free = "Hey!! Practice for free every time and get one step close to win!";
     const string Paid = "Hey!! Get ready to play. Rs: 20 will be deducted from your wallet for this Scrabble market.";
 
-    static Harness New()
-    {
-        ((IDictionary)typeof(AssetbundleDownloader).GetField("loadedassets", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        return new Harness();
-    }
-
     static void Markets(Harness h)
     {
         h.StartAtMainPage();
@@ -32,12 +24,10 @@ public class ScrabbleTests
 
     static string Bundle(string name) => Path.Combine(Application.persistentDataPath, name);
 
-    static Sprite SpriteOf(Harness h, string path) => h.Obj(path).GetComponent<Image>().sprite;
-
     [Theory, InlineData(false), InlineData(true)]
     public void MarketListShowsCardsIconsAndBanners(bool fromStart)
     {
-        using var h = New();
+        using var h = new Harness();
         if (fromStart) PlayerPrefs.SetString("gotoScrMlist", "Mylist");
         h.StartAtMainPage();
         h.Run("open Scrabbledashboard");
@@ -54,7 +44,7 @@ public class ScrabbleTests
             Assert.All(h.Obj("ScrbMarketList/" + card + "/0").GetComponent<AnimationimgGIF>().animatedimages,
                 s => Assert.DoesNotContain("icon", s.name));
         Assert.Equal(1, h.Obj("BannerContent").transform.childCount);
-        Assert.NotNull(SpriteOf(h, "BannerContent/0"));
+        Assert.NotNull(h.Sprite("BannerContent/0"));
 
         h.Run("call ScrbMarketList scrclearmrklist");
         Assert.Equal(1, h.Obj("ScrbMarketList").transform.childCount);
@@ -68,7 +58,7 @@ public class ScrabbleTests
     [InlineData("ScrbMarketList/2", "200.50", "", null, "This market opens at 18:00")]
     public void ChoosingAMarketConfirmsOrRefuses(string target, string balance, string id, string intro, string toast)
     {
-        using var h = New();
+        using var h = new Harness();
         Markets(h);
         PlayerPrefs.SetString("walletbalance", balance);
         h.Run("click " + target);
@@ -82,7 +72,7 @@ public class ScrabbleTests
     [Theory, InlineData(true), InlineData(false)]
     public void ConfirmToPlayLoadsTheGameFromItsBundle(bool status)
     {
-        using var h = New();
+        using var h = new Harness();
         h.Answer("scrb-confirm-to-play", "{\"status\": " + status.ToString().ToLower() + ", \"play_id\": \"9002\"}");
         Markets(h);
         h.Run("click ScrbMarketList/1", "open Loadingpage", "click ConfirmPlay");
@@ -96,7 +86,7 @@ public class ScrabbleTests
     [Fact]
     public void GameClockRunsDownAndHandsBackToTheDashboard()
     {
-        using var h = New();
+        using var h = new Harness();
         h.Answer("scrb-active-market-detail", "{\"status\": true, \"data\": {\"play_time\": \"1\"}}");
         Markets(h);
         h.Run("click ScrbMarketList/0", "click ConfirmPlay");
@@ -115,7 +105,7 @@ public class ScrabbleTests
     [Fact]
     public void PauseIsDeductedFromTheClock()
     {
-        using var h = New();
+        using var h = new Harness();
         h.Start();
         PlayerPrefs.SetString("active-scrabble-market-id", "11");
         h.Run("call SceneControl LoadScene scrabbleblackwhite", "call CounterClock startClock", "wait 1");
@@ -130,7 +120,7 @@ public class ScrabbleTests
     [Fact]
     public void ScorePostAndLeaderboardCall()
     {
-        using var h = New();
+        using var h = new Harness();
         Markets(h);
         PlayerPrefs.SetString("active-scrabble-market-id", "12");
         PlayerPrefs.SetString("active-scrabble-play-id", "9001");
@@ -145,23 +135,23 @@ public class ScrabbleTests
     [Fact]
     public void LeaderboardScreenShowsOwnRankAndRankers()
     {
-        using var h = New();
+        using var h = new Harness();
         h.StartAtMainPage();
         PlayerPrefs.SetString("active-scrabble-market-id", "12");
         h.Run("open Closemrkthistry");
         Assert.Single(h.Requests("scrb-get-leaderboard/12"));
         Assert.Equal(("Ash", "2", "180"), (h.Text("scrbplayername"), h.Text("scrbplayerrank"), h.Text("scrbplayerscore")));
-        Assert.NotNull(SpriteOf(h, "scrbplayerimg"));
+        Assert.NotNull(h.Sprite("scrbplayerimg"));
         Assert.Equal(3, h.Obj("ScrabbleManager").transform.childCount);
         Assert.Equal(new[] { "Ravi", "Ash", "Meera" }, Enumerable.Range(0, 3).Select(i => h.Text("ScrabbleManager/" + i + "/1")));
-        Assert.All(Enumerable.Range(0, 3), i => Assert.NotNull(SpriteOf(h, "ScrabbleManager/" + i + "/3")));
-        Assert.All(Enumerable.Range(0, 3), i => Assert.NotNull(SpriteOf(h, "ScrabbleManager/" + i + "/0/0/0")));
+        Assert.All(Enumerable.Range(0, 3), i => Assert.NotNull(h.Sprite("ScrabbleManager/" + i + "/3")));
+        Assert.All(Enumerable.Range(0, 3), i => Assert.NotNull(h.Sprite("ScrabbleManager/" + i + "/0/0/0")));
     }
 
     [Fact]
     public void AwardsShowCountsAndARowPerWin()
     {
-        using var h = New();
+        using var h = new Harness();
         h.StartAtMainPage();
         h.Run("open StatisticsScrabble");
         Assert.Equal(("12", "2", "Ash"), (h.Text("played_count"), h.Text("winning_count"), h.Text("awardplayernickname")));
@@ -175,13 +165,13 @@ public class ScrabbleTests
     [Fact]
     public void HistoryRowsBadgesAndGraph()
     {
-        using var h = New();
+        using var h = new Harness();
         h.StartAtMainPage();
         h.Run("open StatisticsScrabble", "wait 0.02");
         Assert.Equal(new[] { "Noon Cup", "2025-06-01 12:00", "Score : 240" }, Enumerable.Range(1, 3).Select(i => h.Text("ScrbHistory/0/" + i)));
-        Assert.NotNull(SpriteOf(h, "ScrbHistory/0/0/0/0"));
+        Assert.NotNull(h.Sprite("ScrbHistory/0/0/0/0"));
         Assert.Equal(new[] { true, false, true }, new[] { 4, 5, 6 }.Select(i => h.Active("ScrbHistory/0/" + i)));
-        Assert.NotNull(SpriteOf(h, "ScrbHistory/0/4"));
+        Assert.NotNull(h.Sprite("ScrbHistory/0/4"));
         Assert.Equal(new[] { false, true, false }, new[] { 4, 5, 6 }.Select(i => h.Active("ScrbHistory/1/" + i)));
         Assert.False(h.Active("histLoader"));
 
@@ -204,7 +194,7 @@ public class ScrabbleTests
     [InlineData("chess", null)]
     public void LoadSceneDownloadsTheBundleAndOpensTheScene(string scene, string bundle)
     {
-        using var h = New();
+        using var h = new Harness();
         h.Start();
         h.Run("call SceneControl LoadScene " + scene);
         Assert.Equal(bundle == null ? 0 : 1, h.Requests("/assetbundle/android/android05/" + bundle).Count);
@@ -215,7 +205,7 @@ public class ScrabbleTests
     [Fact]
     public void BundleComesFromDiskThenFromMemory()
     {
-        using var h = New();
+        using var h = new Harness();
         h.Start();
         File.Copy(Path.Combine(h.DataFolder, "assetbundle/android/android05/video"), Bundle("video"));
         h.Run("call SceneControl LoadScene video");
@@ -231,7 +221,7 @@ public class ScrabbleTests
     [Fact]
     public void FailedDownloadToastsAndStays()
     {
-        using var h = New();
+        using var h = new Harness();
         File.Delete(Path.Combine(h.DataFolder, "assetbundle/android/android05/video"));
         h.Start();
         h.Run("call SceneControl LoadScene video");

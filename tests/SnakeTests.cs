@@ -24,8 +24,6 @@ public class SnakeTests
         return h;
     }
 
-    static Sprite SpriteOf(Harness h, string path) => h.Obj(path).GetComponent<Image>().sprite;
-
     [Fact]
     public void OpeningTheDashboardFillsCardsAndBannersAndClearingKeepsOneCard()
     {
@@ -43,7 +41,7 @@ public class SnakeTests
         Assert.Equal("Rs 500", h.Text("SnakeMarketList/1/5"));
         Assert.True(h.Active("SnakeMarketList/1/9"));
         Assert.Single(h.Obj("SnkBannerContent").transform);
-        Assert.NotEqual("snkbanner", SpriteOf(h, "SnkBannerContent/0").name);
+        Assert.NotEqual("snkbanner", h.Sprite("SnkBannerContent/0").name);
 
         h.Run("call SnakeMarketList snkclearmrklist");
         Assert.Single(h.Obj("SnakeMarketList").transform);
@@ -125,9 +123,9 @@ public class SnakeTests
         Assert.Equal("180", h.Text("snkplayerscore"));
         Assert.Equal(3, h.Obj("Snakeleaderboard").transform.childCount);
         Assert.Equal("Meera", h.Text("Snakeleaderboard/2/1"));
-        Assert.NotNull(SpriteOf(h, "Snakeleaderboard/2/3"));
-        Assert.NotNull(SpriteOf(h, "Snakeleaderboard/2/0/0/0"));
-        Assert.NotNull(SpriteOf(h, "snkplayerimg"));
+        Assert.NotNull(h.Sprite("Snakeleaderboard/2/3"));
+        Assert.NotNull(h.Sprite("Snakeleaderboard/2/0/0/0"));
+        Assert.NotNull(h.Sprite("snkplayerimg"));
     }
 
     [Fact]
@@ -151,8 +149,8 @@ public class SnakeTests
         Assert.Equal("Noon Cup", h.Text("SnakeHistory/0/1"));
         Assert.Equal("2025-06-01 12:00", h.Text("SnakeHistory/0/2"));
         Assert.Equal("Score : 240", h.Text("SnakeHistory/0/3"));
-        Assert.NotNull(SpriteOf(h, "SnakeHistory/0/4"));
-        Assert.NotNull(SpriteOf(h, "SnakeHistory/0/0/0/0"));
+        Assert.NotNull(h.Sprite("SnakeHistory/0/4"));
+        Assert.NotNull(h.Sprite("SnakeHistory/0/0/0/0"));
         Assert.True(h.Active("SnakeHistory/0/6") && !h.Active("SnakeHistory/0/5"));
         Assert.False(h.Active("SnakeHistory/1/4"));
         Assert.True(h.Active("SnakeHistory/1/5") && !h.Active("SnakeHistory/1/6"));
@@ -183,7 +181,7 @@ public class SnakeTests
         Assert.Equal("Ash", h.Text("SnakeResultList/1/2/1"));
         Assert.Equal("180", h.Text("SnakeResultList/1/2/2"));
         Assert.Equal("250", h.Text("SnakeResultList/1/2/3"));
-        Assert.NotNull(SpriteOf(h, "SnakeResultList/1/2/0"));
+        Assert.NotNull(h.Sprite("SnakeResultList/1/2/0"));
         Assert.Equal(System.DateTime.Now.Date.AddDays(-6).ToString("yyyy-MM-dd"), h.Text("fromDt"));
     }
 
@@ -193,7 +191,7 @@ public class SnakeTests
         Assert.Equal("2025-06-05 18:30:00", h.Text(block + "/0/2"));
         Assert.Equal("50", h.Text(block + "/0/3"));
         Assert.True(h.Active(block + "/0/4"));
-        Assert.NotNull(SpriteOf(h, block + "/0/0"));
+        Assert.NotNull(h.Sprite(block + "/0/0"));
         Assert.Equal(2, h.Obj(block).transform.childCount);
         Assert.Equal("Winnerslist(Clone)", h.Obj(block + "/1").name);
         Assert.Equal("", h.Text(block + "/1/1"));
@@ -283,7 +281,7 @@ public class SnakeTests
         h.Run("open " + dashboard);
         var frames = h.Obj(icon).GetComponent<AnimationimgGIF>().animatedimages;
         Assert.DoesNotContain(frames, f => f == null || f.name.Contains("icon"));
-        var shown = Enumerable.Range(0, 15).Select(_ => { h.Run("wait 0.02"); return SpriteOf(h, icon); }).ToList();
+        var shown = Enumerable.Range(0, 15).Select(_ => { h.Run("wait 0.02"); return h.Sprite(icon); }).ToList();
         Assert.Equal(frames.ToHashSet(), shown.ToHashSet());
     }
 
