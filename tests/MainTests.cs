@@ -158,7 +158,9 @@ public class MainTests
         h.Run("call defaultuseravtarimg " + method);
         var texture = h.Obj("defaultuseravtarimg").GetComponent<Image>().sprite.texture;
         Assert.Equal((512, 300), (texture.width, texture.height));
-        var upload = h.Requests("/restapi/api/v1/test-user-profile-pic").Single().Files["image"];
+        var request = h.Requests("/restapi/api/v1/test-user-profile-pic").Single();
+        Assert.Equal(200, request.StatusCode);
+        var upload = request.Files["image"];
         Assert.Equal("image/jpeg", upload.ContentType);
         Assert.Equal(new byte[] { 0xFF, 0xD8 }, upload.Data.Take(2));
     }
