@@ -98,7 +98,7 @@ public class CounterClock : MonoBehaviour
 					{
 						TimeSpan duration = pauseendttime - pausestarttime;
 						float time = (float)duration.TotalMilliseconds;
-						timeRemaining = timeRemaining - (time / 1800);
+						timeRemaining = timeRemaining - (time / 1000);
 					}
 					checkpause = false;
 				}

@@ -114,7 +114,7 @@ public class ScrabbleTests
         h.Run("pause");
         Thread.Sleep(1800);
         h.Run("resume", "wait 0.02");
-        Assert.InRange(before - clock.timeRemaining, 1.02f, 4f);
+        Assert.InRange(before - clock.timeRemaining, 1.82f, 4f);
     }
 
     [Fact]
