@@ -23,7 +23,7 @@ public class cameraphoto : MonoBehaviour
             // The path is null when the user cancels or the capture fails.
             if (path != null)
             {
-                Texture2D texture = NativeCamera.LoadImageAtPath(path, maxSize, true, true, false);
+                Texture2D texture = NativeCamera.LoadImageAtPath(path, maxSize, false, true, false);
                 if (texture == null)
                 {
                     Debug.Log("Couldn't load texture from " + path);
@@ -31,6 +31,8 @@ public class cameraphoto : MonoBehaviour
                 }
                 // Pivot at the bottom-left corner, unlike the centred pivots elsewhere.
                 Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+                // The previous photo's sprite and texture are shown no more.
+                if (myFirstSprite != null) { Destroy(myFirstSprite.texture); Destroy(myFirstSprite); }
                 myFirstSprite = sprite;
                 image.sprite = sprite;
                 ImageUploader.Initialize()

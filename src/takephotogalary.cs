@@ -41,7 +41,7 @@ public class takephotogalary : MonoBehaviour {
 			if (path != null)
 			{
 				// Create Texture from selected image
-				Texture2D texture = NativeGallery.LoadImageAtPath(path, maxSize);
+				Texture2D texture = NativeGallery.LoadImageAtPath(path, maxSize, false);
 				// LoadImageAtPath returns null when the file cannot be loaded, and the pick is
 				// then dropped.
 				if (texture == null)
@@ -51,7 +51,9 @@ public class takephotogalary : MonoBehaviour {
 				}
 				Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
-				// The texture is kept alive because the displayed sprite still uses it.
+				// The texture is kept alive because the displayed sprite still uses it; the previous
+				// pick's sprite and texture are shown no more and are destroyed.
+				if (myFirstSprite != null) { Destroy(myFirstSprite.texture); Destroy(myFirstSprite); }
 				myFirstSprite = sprite;
 				image.sprite = sprite;
 

@@ -32,7 +32,7 @@ public static class NativeCamera
     public static Texture2D LoadImageAtPath(string imagePath, int maxSize = -1, bool markTextureNonReadable = true,
         bool generateMipmaps = true, bool linearColorSpace = false)
     {
-        return NativeCameraNamespace.NCDevice.LoadImage(imagePath, maxSize);
+        return NativeCameraNamespace.NCDevice.LoadImage(imagePath, maxSize, markTextureNonReadable);
     }
 }
 
@@ -50,8 +50,8 @@ namespace NativeCameraNamespace
 
         // Decodes the image file to RGBA, box-filters it down until its longer side is at most
         // maxSize (no limit when maxSize <= 0), and loads it into a Texture2D. Null when the file
-        // is missing or no image.
-        public static Texture2D LoadImage(string path, int maxSize)
+        // is missing or no image. A texture marked non-readable cannot be encoded, as in Unity.
+        public static Texture2D LoadImage(string path, int maxSize, bool markNonReadable)
         {
             if (string.IsNullOrEmpty(path) || !File.Exists(path)) return null;
             ImageResult img;
@@ -77,7 +77,7 @@ namespace NativeCameraNamespace
                 png = ms.ToArray();
             }
             var texture = new Texture2D(w, h, TextureFormat.RGB24, false);
-            return texture.LoadImage(png) ? texture : null;
+            return texture.LoadImage(png, markNonReadable) ? texture : null;
         }
 
         // Each target pixel is the mean of the source pixels its box covers (RGBA, 4 bytes each).

@@ -75,6 +75,6 @@ public static class NativeGallery
     public static Texture2D LoadImageAtPath(string imagePath, int maxSize = -1, bool markTextureNonReadable = true,
         bool generateMipmaps = true, bool linearColorSpace = false)
     {
-        return NCDevice.LoadImage(imagePath, maxSize);
+        return NCDevice.LoadImage(imagePath, maxSize, markTextureNonReadable);
     }
 }

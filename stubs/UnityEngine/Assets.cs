@@ -20,6 +20,7 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         byte[] pixels;
+        bool readable = true;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
@@ -42,6 +43,7 @@ namespace UnityEngine
         // Bytes that are no image leave Unity's 8x8 placeholder (red here) and give false.
         public bool LoadImage(byte[] data, bool markNonReadable)
         {
+            readable = !markNonReadable;
             try
             {
                 if (data != null && data.Length > 0)
@@ -60,6 +62,7 @@ namespace UnityEngine
 
         public byte[] EncodeToPNG()
         {
+            CheckReadable();
             using var stream = new MemoryStream();
             new StbImageWriteSharp.ImageWriter().WritePng(pixels, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
             return stream.ToArray();
@@ -69,9 +72,16 @@ namespace UnityEngine
 
         public byte[] EncodeToJPG(int quality)
         {
+            CheckReadable();
             using var stream = new MemoryStream();
             new StbImageWriteSharp.ImageWriter().WriteJpg(pixels, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream, quality);
             return stream.ToArray();
+        }
+
+        // As in Unity, a texture loaded with markNonReadable cannot be read from scripts.
+        void CheckReadable()
+        {
+            if (!readable) throw new ArgumentException("Texture '" + name + "' is not readable, the texture memory can not be accessed from scripts. You can make the texture readable in the Texture Import Settings.");
         }
 
         // Reads the screen into the texture; with no renderer the screen is blank (opaque black).
