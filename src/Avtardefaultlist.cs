@@ -153,8 +153,10 @@ public class Avtardefaultlist : MonoBehaviour
         GameObject extra = g.transform.GetComponent<Image>().gameObject;
         WWW www = new WWW(imgurl);
         yield return www;
+        Texture2D texture = www.texture;
+        www.Dispose();
         // Pivot at the centre, 100 pixels per unit.
-        extra.GetComponent<Image>().sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+        extra.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
 
 

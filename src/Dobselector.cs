@@ -60,9 +60,8 @@ public class Dobselector : MonoBehaviour
         
 
         usedob = control.fecha.Year;
-        // Compares years only, so a birth date later in the year passes the check up to a year
-        // early.
-        if (control.Year - usedob >= 18)
+        // The whole date counts: the user must have had the 18th birthday by today.
+        if (control.fecha.AddYears(18) <= System.DateTime.Today)
         {
             dropdown.SetActive(true);
             Debug.Log("valid user");

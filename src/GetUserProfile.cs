@@ -47,7 +47,7 @@ public class GetUserProfile : MonoBehaviour
             request.SetRequestHeader("Authorization", beartertoken);
             yield return request.SendWebRequest();
 
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
@@ -67,14 +67,13 @@ public class GetUserProfile : MonoBehaviour
 
                 string imageepath = N["profile_pic"].Value;
                
-                StartCoroutine(loadimage(imageepath));
+                yield return StartCoroutine(loadimage(imageepath));
 
                 
             }
 
 
         }
-        // Can hide the loader while the picture coroutine has turned it back on.
         Loader.SetActive(false);
     }
 
@@ -84,8 +83,10 @@ public class GetUserProfile : MonoBehaviour
         Loader.SetActive(true);
         WWW www = new WWW(imageeee);
         yield return www;
+        Texture2D texture = www.texture;
+        www.Dispose();
         // Pivot at the centre, 100 pixels per unit, matching the avatar list.
-        Sprite newSprite2 = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+        Sprite newSprite2 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
         defaultuseravtarimg.sprite = newSprite2;
         Loader.SetActive(false);
     }

@@ -40,7 +40,7 @@ public class mainpage : MonoBehaviour
         {
             request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
-            if (request.result == UnityWebRequest.Result.ConnectionError )
+            if (request.result != UnityWebRequest.Result.Success )
             {
                 Debug.Log("Network error, Please try again!=");
                 UnityNativeToastsHelper.ShowLongToast("Network error, Please try again!");
@@ -86,9 +86,15 @@ public class mainpage : MonoBehaviour
                 else if ( Application.platform == RuntimePlatform.Android ) {
 
                     string versionname = Application.version;
-                    string versionnumber = versionname.Replace(".", "");
-                    long serverversion = Convert.ToInt64(Convert.ToDouble(userdetail["appversion"]["version"].Value.Replace(".", "")));
-                    long mobileversion = Convert.ToInt64(Convert.ToDouble(versionnumber));
+                    // Compared part by part (major, minor, ...), each part counting as a number.
+                    string[] versionnumber = versionname.Split('.');
+                    string[] serverparts = userdetail["appversion"]["version"].Value.Split('.');
+                    long serverversion = 0, mobileversion = 0;
+                    for (int i = 0; i < 4; i++)
+                    {
+                        serverversion = serverversion * 10000 + (i < serverparts.Length ? Convert.ToInt64(serverparts[i]) : 0);
+                        mobileversion = mobileversion * 10000 + (i < versionnumber.Length ? Convert.ToInt64(versionnumber[i]) : 0);
+                    }
                     if (serverversion > mobileversion) {
 
                         string appdownlod = userdetail["appversion"]["apk_path"].Value;
@@ -117,7 +123,7 @@ public class mainpage : MonoBehaviour
         {
             request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
@@ -168,7 +174,7 @@ public class mainpage : MonoBehaviour
         }
         if (requiredtextfield == "email")
         {
-            string emailpattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$";
+            string emailpattern = @"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$";
             string email = popinput.text;
             if (Regex.Match(email, emailpattern).Success)
             {

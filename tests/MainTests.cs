@@ -13,6 +13,7 @@ public class MainTests
     [InlineData("name", "Buddy, your name is special to us", "A", "Enter valid input field", "Asha", "name")]
     [InlineData("nickname", "Nicknames are special", "B", "Enter valid input field", "Ash", "nick_name")]
     [InlineData("email", "Let’s get in connect with email.", "asha@mail", "Enter valid email Id", "asha@mail.com", "email")]
+    [InlineData("email", "Let’s get in connect with email.", "asha@mail", "Enter valid email Id", "asha@mail.info", "email")]
     public void RequiredFieldPopupChecksAndPostsTheInput(string field, string header, string bad, string warning, string good, string formField)
     {
         using var h = new Harness();
@@ -44,12 +45,17 @@ public class MainTests
 
     [Theory]
     [InlineData("2.0", true)]
+    [InlineData("2", true)]
     [InlineData("1.0", false)]
+    [InlineData(null, false)]
     public void NewerServerVersionOpensTheUpdatePrompt(string version, bool prompt)
     {
         using var h = new Harness();
         h.Answer("required-user-profile-fields", "{\"status\": false, \"appversion\": {\"version\": \"" + version + "\", \"apk_path\": \"https://staging.playzone.example/app/new.apk\"}}");
+        // No version: the server answers an HTTP error (404), with no JSON.
+        if (version == null) File.Delete(Path.Combine(h.DataFolder, "restapi/api/v1/required-user-profile-fields.json"));
         h.StartAtMainPage();
+        Assert.False(h.Active("mainLoader"));
         Assert.Equal(prompt, h.Active("fieldpopup"));
         if (!prompt) return;
         Assert.Equal("Please Update your App", h.Text("headerfield"));
@@ -70,6 +76,9 @@ public class MainTests
         Assert.Equal("Zed", h.Text("Nickname"));
         Assert.Equal("321.00", h.Text("walletbalancebtn"));
         Assert.False(h.Active("mainLoader"));
+        File.Delete(Path.Combine(h.DataFolder, "restapi/api/v1/get-user-profile.json"));
+        h.Run("call mainpage MainPageRefresh");
+        Assert.Equal("Zed", h.Text("Nickname"));
     }
 
     [Theory]
@@ -120,6 +129,9 @@ public class MainTests
         Assert.NotEqual("defaultavatar", sprite.name);
         Assert.Equal(4, sprite.texture.width);
         Assert.False(h.Active("profileLoader"));
+        File.Delete(Path.Combine(h.DataFolder, "restapi/api/v1/get-user-profile.json"));
+        h.Run("call PanelProfileDetail refreshstart");
+        Assert.Equal("Asha Rao", h.Text("pname"));
         h.Answer("get-user-profile", "{\"status\": true, \"data\": {\"name\": \"Ravi K\", \"city_name\": \"Goa\"}}");
         h.Run("call PanelProfileDetail refreshstart");
         Assert.Equal("Ravi K", h.Text("pname"));
@@ -194,6 +206,9 @@ public class MainTests
         Assert.True(h.Active("datepicker"));
         Assert.False(h.Active("dropdown"));
         Assert.Equal("Not 18+ user Enter proper Date", h.Toasts.Last());
+        h.Run("set datepicker " + DateTime.Today.AddYears(-18).AddDays(1).ToString("yyyy-MM-dd"), "call Dobselector Disablepanel");
+        Assert.True(h.Active("datepicker"));
+        Assert.False(h.Active("dropdown"));
         h.Run("call Dobselector setdatedef", "call Dobselector ChangeImage");
         Assert.Equal("2001-10-23", h.Obj("Dobselector").GetComponent<TextMeshPro>().text);
         Assert.Equal("avatarDefault", h.Obj("defaultuseravtarimg").GetComponent<Image>().sprite.name);
