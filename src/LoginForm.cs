@@ -575,7 +575,8 @@ public class LoginForm : MonoBehaviour
             if (request.result == UnityWebRequest.Result.ConnectionError)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
-                
+                UnityNativeToastsHelper.ShowLongToast("Network error, Please try again!");
+                Mobileloginpage();
             }
             else
             {

@@ -28,7 +28,7 @@ public class SampleWebView : MonoBehaviour
     {
         webViewObject.ClearCookies();
         payableamount.text = "";
-        Destroy(webViewObject);
+        Destroy(webViewObject.gameObject);
         webViewObject.SetVisibility(false);
     }
     IEnumerator Startss()

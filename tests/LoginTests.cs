@@ -100,6 +100,18 @@ public class LoginTests
     }
 
     [Fact]
+    public void PinCheckConnectionErrorToastsAndShowsPhoneLogin()
+    {
+        using var h = new Harness();
+        ToOtpForm(h);
+        h.Run("close OTPForm");
+        h.Server.Stop();
+        h.Run("call LoginForm Mpinpage");
+        Assert.Equal("Network error, Please try again!", h.Toasts.Last());
+        Assert.True(h.Active("MobileInput"));
+    }
+
+    [Fact]
     public void WrongOrShortOtpToasts()
     {
         using var h = new Harness();
@@ -341,7 +353,7 @@ public class LoginTests
         h.Run("key Escape");
         Assert.False(h.Active("RazorPayPaymentPanel"));
         Assert.Equal("", h.Text("payableamount"));
-        Assert.Null(h.Obj("WebViewObject").GetComponent<WebViewObject>());
+        Assert.DoesNotContain(EngineHost.AllGameObjects(), g => g.name == "WebViewObject");
     }
 
     [Fact]
