@@ -54,9 +54,7 @@ public class Bankdetails : MonoBehaviour
 
     public void Getuserinput()
     {
-        // Convert.ToInt64 on a double rounds to nearest, so "99.5" becomes 100 while the balance
-        // is floored.
-        long amon = System.Convert.ToInt64(System.Convert.ToDouble(amount.text));
+        double amon = System.Convert.ToDouble(amount.text);
         // The same floored balance is the limit in both this check and the withdrawal validation.
         if (System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance")))) < amon)
         {
@@ -105,8 +103,7 @@ public class Bankdetails : MonoBehaviour
         {
             string mailid = email.text;
 
-            // Accepts a top-level domain part of only two or three word characters.
-            if (new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$").Match(mailid).Success)
+            if (new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$").Match(mailid).Success)
             {
                 val = true;
             }
@@ -131,7 +128,7 @@ public class Bankdetails : MonoBehaviour
         }
         else
         {
-            long amon = System.Convert.ToInt64(System.Convert.ToDouble(amount.text));
+            double amon = System.Convert.ToDouble(amount.text);
             if (System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance")))) < amon)
             {
                 msg = " Withdrowl amount is to high ";

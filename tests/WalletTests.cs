@@ -70,7 +70,7 @@ public class WalletTests
     [InlineData("acountnumber", "", "Enter account number")]
     [InlineData("ifsccode", "", "Enter ifsc code")]
     [InlineData("email", "", "Enter email id")]
-    [InlineData("email", "asha@mail.example", "Enter valid email Id")]
+    [InlineData("email", "asha@mail", "Enter valid email Id")]
     [InlineData("amount", "", "Enter withdrowl amount")]
     [InlineData("amount", "81", "Withdrowl amount is to high")]
     public void WithdrawWithABadFieldToastsAndSendsNothing(string field, string value, string toast)
@@ -89,9 +89,9 @@ public class WalletTests
     {
         using var h = AtWithdrawForm();
         h.Answer("widthdraw-amount", answer);
-        h.Run("set email asha@mail.com", "set amount 50", "click ButtonWithdraw");
+        h.Run("set amount 50", "click ButtonWithdraw");
         var form = h.Requests("widthdraw-amount").Single().Form;
-        Assert.Equal("Asha Rao|123456789012|SBIN0001234|asha@mail.com|50",
+        Assert.Equal("Asha Rao|123456789012|SBIN0001234|asha@mail.example|50",
             string.Join("|", form["holder_name"], form["account_number"], form["ifsc_code"], form["email"], form["withdrawal_amount"]));
         Assert.Equal(toast, h.Toasts.Last());
         Assert.Equal(stillOpen, h.Active("withdrawdetails"));
