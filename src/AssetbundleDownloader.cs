@@ -29,8 +29,6 @@ public class AssetbundleDownloader : MonoBehaviour
     //It will set the callback, execute the DownloadFile and release the callback once it has downloaded the asset.
     public void DownloadAsetBundle(string url, Action<AssetBundle> callback)
     {
-        // Only one callback is held, so a second request before a download ends replaces the first
-        // caller's callback.
         mCallback = callback;
 
         // The cache key is the file name without extension, so two URLs ending in the same name
@@ -49,7 +47,7 @@ public class AssetbundleDownloader : MonoBehaviour
 
         if (assetBundle == null)
         {
-            StartCoroutine(DownloadFile(url, filename));
+            StartCoroutine(DownloadFile(url, filename, callback));
         }
         else
         {
@@ -78,7 +76,7 @@ public class AssetbundleDownloader : MonoBehaviour
     //It will start a webrequest to download the asset and save it locally. 
     //It will load the asset from local file once it has been downloaded.
     //It will make the callback once finished.
-    IEnumerator DownloadFile(string url, string filename)
+    IEnumerator DownloadFile(string url, string filename, Action<AssetBundle> callback)
     {
         UnityWebRequest uwr = new UnityWebRequest(url, UnityWebRequest.kHttpVerbGET);
         string path = Path.Combine(Application.persistentDataPath, filename);
@@ -96,13 +94,14 @@ public class AssetbundleDownloader : MonoBehaviour
         {
             Debug.Log("File successfully downloaded and saved to " + path);
         }
+        uwr.Dispose();
 
         // Runs even after a failed request; the callback fires only if a readable bundle ends up
         // on disk.
         AssetBundle assetBundle = LoadAsset(filename);
         if (assetBundle != null)
         {
-            mCallback(assetBundle);
+            callback(assetBundle);
             loadedassets.Add(filename, assetBundle);
         }
 

@@ -28,10 +28,10 @@ public class RalraviaInbox : MonoBehaviour
     private TextMeshProUGUI msg_count;
     public List<bazInbox> ScrbMsg;
 
-    void Start()
+    IEnumerator Start()
     {  
-        StartCoroutine(getscrbinbox());
-        // Runs alongside the fetch, so the read-status change can finish before the list arrives.
+        // The messages are marked read only once the list has been fetched.
+        yield return StartCoroutine(getscrbinbox());
         StartCoroutine(changescrbinboxstatus());
     }
     IEnumerator getscrbinbox()
@@ -44,7 +44,7 @@ public class RalraviaInbox : MonoBehaviour
             request.SetRequestHeader("Authorization", beartertoken);
             yield return request.SendWebRequest();
 
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
