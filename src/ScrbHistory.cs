@@ -62,7 +62,7 @@ public class ScrbHistory : MonoBehaviour
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
             yield return request.SendWebRequest();
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
@@ -195,7 +195,7 @@ public class ScrbHistory : MonoBehaviour
             request.SetRequestHeader("Authorization", token);
             yield return request.SendWebRequest();
 
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
@@ -271,7 +271,7 @@ public class ScrbHistory : MonoBehaviour
             }
         }
         yield return gettest();
-        GraphSetup();
+        if (ScrbGraph.Count >= 6 && xy.Count >= 6) GraphSetup();
         Loader.SetActive(false);
     }
 
@@ -281,6 +281,7 @@ public class ScrbHistory : MonoBehaviour
         yield return www;
         Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100f);
         obj.GetComponent<Image>().sprite = sprite;
+        www.Dispose();
     }
 
     IEnumerator loadimage()

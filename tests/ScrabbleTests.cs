@@ -162,10 +162,11 @@ public class ScrabbleTests
         Assert.False(h.Active("awardLoader"));
     }
 
-    [Fact]
-    public void HistoryRowsBadgesAndGraph()
+    [Theory, InlineData(true), InlineData(false)]
+    public void HistoryRowsBadgesAndGraph(bool graph)
     {
         using var h = new Harness();
+        if (!graph) File.Delete(Path.Combine(h.DataFolder, "restapi/api/v1/graph.json"));
         h.StartAtMainPage();
         h.Run("open StatisticsScrabble", "wait 0.02");
         Assert.Equal(new[] { "Noon Cup", "2025-06-01 12:00", "Score : 240" }, Enumerable.Range(1, 3).Select(i => h.Text("ScrbHistory/0/" + i)));
@@ -174,6 +175,7 @@ public class ScrabbleTests
         Assert.NotNull(h.Sprite("ScrbHistory/0/4"));
         Assert.Equal(new[] { false, true, false }, new[] { 4, 5, 6 }.Select(i => h.Active("ScrbHistory/1/" + i)));
         Assert.False(h.Active("histLoader"));
+        if (!graph) return;
 
         Assert.Equal(new[] { "01 Jun", "02 Jun", "03 Jun", "04 Jun", "05 Jun", "06 Jun" }, Enumerable.Range(1, 6).Select(i => h.Text("Text Date(" + i + ")")));
         Assert.Equal(new[] { "0", "50", "100", "150", "200", "250" }, Enumerable.Range(1, 6).Select(i => h.Text("Text Score(" + i + ")")));
