@@ -99,9 +99,8 @@ public class ScrbMarketList : MonoBehaviour
             request.SetRequestHeader("Authorization",token);
             // Request and wait for the desired page.
             yield return request.SendWebRequest();
-            // Only connection errors are caught; HTTP errors such as 401 fall through to parsing,
-            // where an empty or error body gives a market count of zero and no cards.
-            if (request.result ==  UnityEngine.Networking.UnityWebRequest.Result.ConnectionError)
+            // Connection and HTTP errors such as 401 are logged and leave the list as it was.
+            if (request.result !=  UnityEngine.Networking.UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
@@ -114,6 +113,8 @@ public class ScrbMarketList : MonoBehaviour
                 buttonTemplate =  transform.GetChild(0).gameObject; 
                 
                 int j=1;
+                ScrbMarketlist.Clear();
+                ScrbBannerslist.Clear();
                 for (var i = 0; i < N["market"].Count; i++)
                 {
                     JSONNode scrbd = N["market"][i];
@@ -170,8 +171,7 @@ public class ScrbMarketList : MonoBehaviour
                     GameObject newButton = Instantiate(buttonTemplate, transform);
 
                     // The listener captures the loop index i, which is also the card's position in
-                    // ScrbMarketlist, so clicks resolve to the right market only while that list
-                    // was empty before this load.
+                    // ScrbMarketlist, emptied above at each load.
                     newButton.GetComponent<Button>().AddEventListener(i, ItemClicked);
                     newButton.transform.GetChild(1).GetComponent<TMP_Text>().text = scrmarketdatetime;
                     // play_time is shown with ":00 Min" appended, so a value of 5 displays as
@@ -250,6 +250,7 @@ public class ScrbMarketList : MonoBehaviour
             yield return www;
             Sprite tempSprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
             extra.transform.GetComponent<Image>().sprite = tempSprite;
+            www.Dispose();
     }
     
     IEnumerator loadimage(string[] imgurl, GameObject g){
@@ -262,6 +263,7 @@ public class ScrbMarketList : MonoBehaviour
             Sprite tempSprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
                 
             extra.GetComponent<AnimationimgGIF>().animatedimages[i] = tempSprite;
+            www.Dispose();
         }
         
     }
@@ -310,11 +312,11 @@ public class ScrbMarketList : MonoBehaviour
             string MarketID =  id;  
             string scrbtype = type;
 
-            // Balance is stored as a decimal string such as "2349.02"; Convert.ToInt64 rounds to
-            // the nearest whole number, giving 2349, and a fee of "49.50" rounds to 50 by banker's
+            // Balance is stored as a decimal string such as "2349.02" and compared with the fee
+            // unrounded; the fee is rounded for the message, so "49.50" shows as 50 by banker's
             // rounding. An empty or non-numeric string throws here before any branch runs, even
             // for free markets.
-            long wbal = System.Convert.ToInt64(System.Convert.ToDouble(wbalance)); //2349.02 type
+            double wbal = System.Convert.ToDouble(wbalance); //2349.02 type
             long ent = System.Convert.ToInt64(System.Convert.ToDouble(entryfee));
             
 
@@ -336,7 +338,7 @@ public class ScrbMarketList : MonoBehaviour
                 IntroNConfirmation.SetActive(true);
 
             }
-            else if(wbal > ent){
+            else if(wbal >= System.Convert.ToDouble(entryfee)){
                 ralraviapanel.SetActive(true);
                 IntroNConfirmation.SetActive(true);
                 Debug.Log("Ready to Play");
@@ -483,10 +485,9 @@ public class ScrbMarketList : MonoBehaviour
                 var jsonString = request.downloadHandler.text;
                 JSONNode N = JSON.Parse(jsonString);
                 bool resstatus = N["status"].AsBool;
-                // Rows are appended on every successful call without clearing, so fetching twice
-                // lists each entry twice.
+                // Each successful call replaces the rows of the one before.
                 if(resstatus == true){
-            
+                    ScrbLeaderBoardList.Clear();
                     for (var i = 0; i < N["data"].Count; i++)
                     {
                         JSONNode scrbd = N["data"][i];

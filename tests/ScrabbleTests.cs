@@ -48,12 +48,18 @@ public class ScrabbleTests
 
         h.Run("call ScrbMarketList scrclearmrklist");
         Assert.Equal(1, h.Obj("ScrbMarketList").transform.childCount);
+
+        h.Answer("scrb-open-market-list", "{\"market\": [{\"id\": \"21\", \"type\": \"free\", \"entry_fee\": \"0\", \"is_playable\": true, \"is_banner\": \"Yes\"}]}");
+        h.Run("call ScrbMarketList Scrmrktupdatelist", "click ScrbMarketList/0");
+        Assert.Equal("21", PlayerPrefs.GetString("active-scrabble-market-id"));
+        Assert.Equal(1, h.Obj("BannerContent").transform.childCount);
     }
 
     [Theory]
     [InlineData("ScrbMarketList/0", "200.50", "11", Free, null)]
     [InlineData("BannerContent/0", "200.50", "11", Free, null)]
     [InlineData("ScrbMarketList/1", "200.50", "12", Paid, null)]
+    [InlineData("ScrbMarketList/1", "20", "12", Paid, null)]
     [InlineData("ScrbMarketList/1", "10", "", null, "your wallet balance is not sufficient to play this game")]
     [InlineData("ScrbMarketList/2", "200.50", "", null, "This market opens at 18:00")]
     public void ChoosingAMarketConfirmsOrRefuses(string target, string balance, string id, string intro, string toast)
