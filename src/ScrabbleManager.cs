@@ -105,6 +105,7 @@ public class ScrabbleManager : MonoBehaviour
         yield return www;
         Sprite spr = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
         obj.GetComponent<Image>().sprite = spr;
+        www.Dispose();
     }
     IEnumerator getplayerpic()
     {

@@ -47,7 +47,7 @@ public class ScrbAwardList : MonoBehaviour
         {
             request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }

@@ -40,7 +40,7 @@ public class ScrbInbox : MonoBehaviour
             request.SetRequestHeader("Authorization", token);
             yield return request.SendWebRequest();
 
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
@@ -102,7 +102,7 @@ public class ScrbInbox : MonoBehaviour
             request.SetRequestHeader("Authorization", token);
             yield return request.SendWebRequest();
 
-            if (request.result != UnityWebRequest.Result.ConnectionError)
+            if (request.result == UnityWebRequest.Result.Success)
             {
                 var obj = JSON.Parse(request.downloadHandler.text);
 
