@@ -48,12 +48,18 @@ public class ScrabbleTests
 
         h.Run("call ScrbMarketList scrclearmrklist");
         Assert.Equal(1, h.Obj("ScrbMarketList").transform.childCount);
+
+        h.Answer("scrb-open-market-list", "{\"market\": [{\"id\": \"21\", \"type\": \"free\", \"entry_fee\": \"0\", \"is_playable\": true, \"is_banner\": \"Yes\"}]}");
+        h.Run("call ScrbMarketList Scrmrktupdatelist", "click ScrbMarketList/0");
+        Assert.Equal("21", PlayerPrefs.GetString("active-scrabble-market-id"));
+        Assert.Equal(1, h.Obj("BannerContent").transform.childCount);
     }
 
     [Theory]
     [InlineData("ScrbMarketList/0", "200.50", "11", Free, null)]
     [InlineData("BannerContent/0", "200.50", "11", Free, null)]
     [InlineData("ScrbMarketList/1", "200.50", "12", Paid, null)]
+    [InlineData("ScrbMarketList/1", "20", "12", Paid, null)]
     [InlineData("ScrbMarketList/1", "10", "", null, "your wallet balance is not sufficient to play this game")]
     [InlineData("ScrbMarketList/2", "200.50", "", null, "This market opens at 18:00")]
     public void ChoosingAMarketConfirmsOrRefuses(string target, string balance, string id, string intro, string toast)
@@ -162,10 +168,11 @@ public class ScrabbleTests
         Assert.False(h.Active("awardLoader"));
     }
 
-    [Fact]
-    public void HistoryRowsBadgesAndGraph()
+    [Theory, InlineData(true), InlineData(false)]
+    public void HistoryRowsBadgesAndGraph(bool graph)
     {
         using var h = new Harness();
+        if (!graph) File.Delete(Path.Combine(h.DataFolder, "restapi/api/v1/graph.json"));
         h.StartAtMainPage();
         h.Run("open StatisticsScrabble", "wait 0.02");
         Assert.Equal(new[] { "Noon Cup", "2025-06-01 12:00", "Score : 240" }, Enumerable.Range(1, 3).Select(i => h.Text("ScrbHistory/0/" + i)));
@@ -174,6 +181,7 @@ public class ScrabbleTests
         Assert.NotNull(h.Sprite("ScrbHistory/0/4"));
         Assert.Equal(new[] { false, true, false }, new[] { 4, 5, 6 }.Select(i => h.Active("ScrbHistory/1/" + i)));
         Assert.False(h.Active("histLoader"));
+        if (!graph) return;
 
         Assert.Equal(new[] { "01 Jun", "02 Jun", "03 Jun", "04 Jun", "05 Jun", "06 Jun" }, Enumerable.Range(1, 6).Select(i => h.Text("Text Date(" + i + ")")));
         Assert.Equal(new[] { "0", "50", "100", "150", "200", "250" }, Enumerable.Range(1, 6).Select(i => h.Text("Text Score(" + i + ")")));
