@@ -290,9 +290,12 @@ public class SnakeHistory : MonoBehaviour
             }
         }
         // This runs after the history request, even on a connection error, so the loader is always
-        // cleared, once gettest has finished.
+        // cleared, once gettest has finished. The graph is drawn only when it brought its six points.
         yield return gettest();
-        GraphSetup();
+        if (ScrbGraph.Count >= 6 && xy.Count >= 6)
+        {
+            GraphSetup();
+        }
         Loader.SetActive(false);
 
     }

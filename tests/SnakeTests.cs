@@ -169,6 +169,16 @@ public class SnakeTests
     }
 
     [Fact]
+    public void AFailedGraphStillShowsTheHistoryAndHidesTheLoader()
+    {
+        using var h = AtSnakeDashboard();
+        h.Answer("graph", "{\"status\": false}");
+        h.Run("open snkStatistics");
+        Assert.Equal(2, h.Obj("SnakeHistory").transform.childCount);
+        Assert.False(h.Active("snkHistoryLoader"));
+    }
+
+    [Fact]
     public void PastResultsShowABlockPerMarketWithWaitingMarkOrRankers()
     {
         using var h = AtSnakeDashboard();
