@@ -114,9 +114,9 @@ public class SnakeResultList : MonoBehaviour
             request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
 
-            // Only connection errors stop here. An HTTP error status still reaches the parser
-            // below, and in this branch the template is not destroyed.
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            // A connection error or an HTTP error status stops here, and in this branch the template
+            // is not destroyed.
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }
@@ -272,7 +272,7 @@ public class SnakeResultList : MonoBehaviour
             request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
 
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError(string.Format("Error: {0}", request.error));
             }

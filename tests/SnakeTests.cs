@@ -195,6 +195,19 @@ public class SnakeTests
         Assert.Equal(System.DateTime.Now.Date.AddDays(-6).ToString("yyyy-MM-dd"), h.Text("fromDt"));
     }
 
+    [Fact]
+    public void AFailedLoadKeepsTheTemplateForTheNextLoad()
+    {
+        using var h = AtSnakeDashboard();
+        var answer = File.ReadAllText(h.DataFolder + "/restapi/api/v1/snake-past-result.json");
+        File.Delete(h.DataFolder + "/restapi/api/v1/snake-past-result.json");
+        h.Run("open snkClosemrkthistry");
+        h.Answer("snake-past-result", answer);
+        h.Run("call SnakeResultList SnkResultlist");
+        Assert.False(h.Active("snkResultLoader"));
+        AssertOpenBlock(h, "SnakeResultList/0");
+    }
+
     static void AssertOpenBlock(Harness h, string block)
     {
         Assert.Equal("Snake Evening Grand", h.Text(block + "/0/1"));
