@@ -324,10 +324,11 @@ public class SnakeMarketList : MonoBehaviour
         string entryfee = fee;
         string market_id = id;
         string mtype = type;
-        // Both the balance and the fee are parsed as doubles and then converted to whole numbers.
-        // A non-numeric or empty string throws here, before any panel changes.
-        long walib = Convert.ToInt64(Convert.ToDouble(lastamount));
-        long itemfee = Convert.ToInt64(Convert.ToDouble(entryfee)); //item fee in mrkt;
+        // Both the balance and the fee are parsed as doubles and then converted to whole numbers;
+        // an empty string, such as a balance not stored yet, counts as 0. A non-numeric string
+        // throws here, before any panel changes.
+        long walib = Convert.ToInt64(Convert.ToDouble(lastamount == "" ? "0" : lastamount));
+        long itemfee = Convert.ToInt64(Convert.ToDouble(entryfee == "" ? "0" : entryfee)); //item fee in mrkt;
         // Free markets skip the balance comparison entirely, but the fee string is still parsed
         // above.
         if (mtype == "free")

@@ -54,9 +54,10 @@ public class SnakeTests
     [InlineData("SnakeMarketList/0", "21", Practice)]
     [InlineData("SnkBannerContent/0", "21", Practice)]
     [InlineData("SnakeMarketList/1", "22", "Hey!! Get ready to play. Rs: 20 will be deducted from your wallet for this snake market.")]
-    public void ChoosingAPlayableMarketOpensTheConfirmation(string click, string id, string message)
+    [InlineData("SnakeMarketList/0", "21", Practice, "")]
+    public void ChoosingAPlayableMarketOpensTheConfirmation(string click, string id, string message, string balance = "200.50")
     {
-        using var h = AtSnakeDashboard();
+        using var h = AtSnakeDashboard(balance);
         h.Run("click " + click);
         Assert.Equal(id, PlayerPrefs.GetString("active-snake-market-id"));
         Assert.True(h.Active("snkIntroNConfirmation"));
