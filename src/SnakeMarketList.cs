@@ -129,6 +129,8 @@ public class SnakeMarketList : MonoBehaviour
                 // is destroyed once the loop ends, so this coroutine can only build rows once per
                 // template.
                 buttonTemplate = transform.GetChild(0).gameObject;
+                SnkMarketlist.Clear();
+                SnkBannerslist.Clear();
                 // A missing "market" key gives a count of zero, so no rows are built. The template
                 // is still destroyed afterwards.
                 for (int i = 0; i < scrabblemarketreposnse["market"].Count; i++)
@@ -191,8 +193,8 @@ public class SnakeMarketList : MonoBehaviour
                     });
                     GameObject snkmarketinstance = GameObject.Instantiate(buttonTemplate, transform);
                     // The listener is given the loop index i, so ItemClicked reads
-                    // SnkMarketlist[i]. This only holds while SnkMarketlist starts empty before
-                    // each load, because rows and list entries are appended in the same order.
+                    // SnkMarketlist[i]. This holds because SnkMarketlist is emptied before each
+                    // load and rows and list entries are appended in the same order.
                     snkmarketinstance.GetComponent<Button>().AddEventListenersnake(i, ItemClicked);
                     snkmarketinstance.transform.GetChild(1).GetComponent<TMP_Text>().text = snkevent_datetime;
                     // The play time is shown with ":00 Min" appended. A value of 5 appears as

@@ -48,6 +48,7 @@ public class SnakeTests
         h.Run("call SnakeMarketList Snkmrktupdatelist");
         Assert.Equal(3, h.Obj("SnakeMarketList").transform.childCount);
         Assert.Equal("Snake Evening Grand", h.Text("SnakeMarketList/2/4"));
+        Assert.Single(h.Obj("SnkBannerContent").transform);
     }
 
     [Theory]
