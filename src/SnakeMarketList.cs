@@ -326,10 +326,11 @@ public class SnakeMarketList : MonoBehaviour
         string entryfee = fee;
         string market_id = id;
         string mtype = type;
-        // Both the balance and the fee are parsed as doubles and then converted to whole numbers;
-        // an empty string, such as a balance not stored yet, counts as 0. A non-numeric string
-        // throws here, before any panel changes.
-        long walib = Convert.ToInt64(Convert.ToDouble(lastamount == "" ? "0" : lastamount));
+        // Both the balance and the fee are parsed as doubles and then converted to whole numbers,
+        // the balance rounded down so that it never counts as more than it is; an empty string,
+        // such as a balance not stored yet, counts as 0. A non-numeric string throws here, before
+        // any panel changes.
+        long walib = Convert.ToInt64(Math.Floor(Convert.ToDouble(lastamount == "" ? "0" : lastamount)));
         long itemfee = Convert.ToInt64(Convert.ToDouble(entryfee == "" ? "0" : entryfee)); //item fee in mrkt;
         // Free markets skip the balance comparison entirely, but the fee string is still parsed
         // above.
@@ -351,7 +352,7 @@ public class SnakeMarketList : MonoBehaviour
             SnkMarketpanel.SetActive(true);
             IntroNConfirmation.SetActive(true);
         }
-        else if (walib > itemfee)
+        else if (walib >= itemfee)
         {
             ralraviapanel.SetActive(true);
             IntroNConfirmation.SetActive(true);

@@ -56,6 +56,7 @@ public class SnakeTests
     [InlineData("SnkBannerContent/0", "21", Practice)]
     [InlineData("SnakeMarketList/1", "22", "Hey!! Get ready to play. Rs: 20 will be deducted from your wallet for this snake market.")]
     [InlineData("SnakeMarketList/0", "21", Practice, "")]
+    [InlineData("SnakeMarketList/1", "22", "Hey!! Get ready to play. Rs: 20 will be deducted from your wallet for this snake market.", "20.00")]
     public void ChoosingAPlayableMarketOpensTheConfirmation(string click, string id, string message, string balance = "200.50")
     {
         using var h = AtSnakeDashboard(balance);
