@@ -116,9 +116,8 @@ public class SnakeMarketList : MonoBehaviour
             yield return request.SendWebRequest();
 
 
-            // Only connection errors are logged here. Protocol errors and HTTP error codes still
-            // go on to parse the body.
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            // A connection error or an HTTP error code is logged here and builds nothing.
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError("Error: " + request.error);
             }
@@ -521,6 +520,7 @@ public class SnakeMarketList : MonoBehaviour
                 string status = responseobj["status"].Value;
                 if (status == "true")
                 {
+                    SnkLeaderBoardList.Clear();
                     for (int i = 0; i < responseobj["data"].Count; i++)
                     {
                         JSONNode item = responseobj["data"][i];
@@ -529,8 +529,7 @@ public class SnakeMarketList : MonoBehaviour
                         JSONNode Bscoreofplayer = item["score"].Value;
                         JSONNode Bscoreofisactiveplayer = item["is_active"].Value;
 
-                        // Entries are appended, so repeated calls add to the entries already in
-                        // the list.
+                        // The list is emptied above, so a repeated call replaces the entries.
                         SnkLeaderBoardList.Add(new SMLeaderBoard()
                         {
                             id = Bscopeplayerid,
