@@ -108,6 +108,7 @@ public class Snakeleaderboard : MonoBehaviour
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
         obj.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+        www.Dispose();
     }
     IEnumerator getplayerpic()
     {
@@ -117,6 +118,7 @@ public class Snakeleaderboard : MonoBehaviour
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
         playerimg.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+        www.Dispose();
     }
     [Serializable]
     public class SMLeaderBoard

@@ -264,6 +264,7 @@ public class SnakeMarketList : MonoBehaviour
         // The sprite uses the full texture with a centred pivot at 100 pixels per unit.
         Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
         extra.transform.GetComponent<Image>().sprite = sprite;
+        www.Dispose();
     }
     IEnumerator loadimage(string[] imgurl, GameObject g)
     {
@@ -276,6 +277,7 @@ public class SnakeMarketList : MonoBehaviour
             yield return www;
             Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
             extra.GetComponent<AnimationimgGIF>().animatedimages[i] = sprite;
+            www.Dispose();
         }
     }
     void ItemClicked(int itemIndex)

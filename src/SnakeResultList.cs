@@ -388,6 +388,7 @@ public class SnakeResultList : MonoBehaviour
             WWW www = new WWW(imgurl);
             yield return www;
             extra.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+            www.Dispose();
         }
 
     }
@@ -403,6 +404,7 @@ public class SnakeResultList : MonoBehaviour
             WWW www = new WWW(imgurl);
             yield return www;
             extra.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+            www.Dispose();
         }
 
     }

@@ -310,6 +310,7 @@ public class SnakeHistory : MonoBehaviour
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
         obj.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+        www.Dispose();
     }
     IEnumerator loadimage()
     {
@@ -319,6 +320,7 @@ public class SnakeHistory : MonoBehaviour
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
         playerpic.sprite = sprite;
+        www.Dispose();
     }
 
     [Serializable]
