@@ -19,11 +19,9 @@ public class SnakeInbox : MonoBehaviour
     public List<SMInbox> SnkMsg;
     void Start()
     {
-        // All three requests start at once. The status change may reach the server before the
-        // count request, which can affect the number shown.
+        // The list loads first, then the unread count, and only then are the messages marked as
+        // read, so the list and the count show them as they were before this visit.
         StartCoroutine(getsnkinbox());
-        StartCoroutine(changesnkinboxstatus());
-        StartCoroutine(snkinboxcount());
     }
 
     IEnumerator getsnkinbox()
@@ -76,8 +74,8 @@ public class SnakeInbox : MonoBehaviour
                 }
             }
         }
-        // Both getsnkinbox and snkinboxcount hide the loader, so it goes away when whichever of
-        // them finishes first.
+        yield return snkinboxcount();
+        yield return changesnkinboxstatus();
         Loader.SetActive(false);
     }
     IEnumerator changesnkinboxstatus()
