@@ -116,9 +116,8 @@ public class SnakeMarketList : MonoBehaviour
             yield return request.SendWebRequest();
 
 
-            // Only connection errors are logged here. Protocol errors and HTTP error codes still
-            // go on to parse the body.
-            if (request.result == UnityWebRequest.Result.ConnectionError)
+            // A connection error or an HTTP error code is logged here and builds nothing.
+            if (request.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError("Error: " + request.error);
             }
@@ -129,6 +128,8 @@ public class SnakeMarketList : MonoBehaviour
                 // is destroyed once the loop ends, so this coroutine can only build rows once per
                 // template.
                 buttonTemplate = transform.GetChild(0).gameObject;
+                SnkMarketlist.Clear();
+                SnkBannerslist.Clear();
                 // A missing "market" key gives a count of zero, so no rows are built. The template
                 // is still destroyed afterwards.
                 for (int i = 0; i < scrabblemarketreposnse["market"].Count; i++)
@@ -191,8 +192,8 @@ public class SnakeMarketList : MonoBehaviour
                     });
                     GameObject snkmarketinstance = GameObject.Instantiate(buttonTemplate, transform);
                     // The listener is given the loop index i, so ItemClicked reads
-                    // SnkMarketlist[i]. This only holds while SnkMarketlist starts empty before
-                    // each load, because rows and list entries are appended in the same order.
+                    // SnkMarketlist[i]. This holds because SnkMarketlist is emptied before each
+                    // load and rows and list entries are appended in the same order.
                     snkmarketinstance.GetComponent<Button>().AddEventListenersnake(i, ItemClicked);
                     snkmarketinstance.transform.GetChild(1).GetComponent<TMP_Text>().text = snkevent_datetime;
                     // The play time is shown with ":00 Min" appended. A value of 5 appears as
@@ -263,6 +264,7 @@ public class SnakeMarketList : MonoBehaviour
         // The sprite uses the full texture with a centred pivot at 100 pixels per unit.
         Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
         extra.transform.GetComponent<Image>().sprite = sprite;
+        www.Dispose();
     }
     IEnumerator loadimage(string[] imgurl, GameObject g)
     {
@@ -275,6 +277,7 @@ public class SnakeMarketList : MonoBehaviour
             yield return www;
             Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
             extra.GetComponent<AnimationimgGIF>().animatedimages[i] = sprite;
+            www.Dispose();
         }
     }
     void ItemClicked(int itemIndex)
@@ -324,10 +327,12 @@ public class SnakeMarketList : MonoBehaviour
         string entryfee = fee;
         string market_id = id;
         string mtype = type;
-        // Both the balance and the fee are parsed as doubles and then converted to whole numbers.
-        // A non-numeric or empty string throws here, before any panel changes.
-        long walib = Convert.ToInt64(Convert.ToDouble(lastamount));
-        long itemfee = Convert.ToInt64(Convert.ToDouble(entryfee)); //item fee in mrkt;
+        // Both the balance and the fee are parsed as doubles and then converted to whole numbers,
+        // the balance rounded down so that it never counts as more than it is; an empty string,
+        // such as a balance not stored yet, counts as 0. A non-numeric string throws here, before
+        // any panel changes.
+        long walib = Convert.ToInt64(Math.Floor(Convert.ToDouble(lastamount == "" ? "0" : lastamount)));
+        long itemfee = Convert.ToInt64(Convert.ToDouble(entryfee == "" ? "0" : entryfee)); //item fee in mrkt;
         // Free markets skip the balance comparison entirely, but the fee string is still parsed
         // above.
         if (mtype == "free")
@@ -348,7 +353,7 @@ public class SnakeMarketList : MonoBehaviour
             SnkMarketpanel.SetActive(true);
             IntroNConfirmation.SetActive(true);
         }
-        else if (walib > itemfee)
+        else if (walib >= itemfee)
         {
             ralraviapanel.SetActive(true);
             IntroNConfirmation.SetActive(true);
@@ -517,6 +522,7 @@ public class SnakeMarketList : MonoBehaviour
                 string status = responseobj["status"].Value;
                 if (status == "true")
                 {
+                    SnkLeaderBoardList.Clear();
                     for (int i = 0; i < responseobj["data"].Count; i++)
                     {
                         JSONNode item = responseobj["data"][i];
@@ -525,8 +531,7 @@ public class SnakeMarketList : MonoBehaviour
                         JSONNode Bscoreofplayer = item["score"].Value;
                         JSONNode Bscoreofisactiveplayer = item["is_active"].Value;
 
-                        // Entries are appended, so repeated calls add to the entries already in
-                        // the list.
+                        // The list is emptied above, so a repeated call replaces the entries.
                         SnkLeaderBoardList.Add(new SMLeaderBoard()
                         {
                             id = Bscopeplayerid,

@@ -290,9 +290,12 @@ public class SnakeHistory : MonoBehaviour
             }
         }
         // This runs after the history request, even on a connection error, so the loader is always
-        // cleared, once gettest has finished.
+        // cleared, once gettest has finished. The graph is drawn only when it brought its six points.
         yield return gettest();
-        GraphSetup();
+        if (ScrbGraph.Count >= 6 && xy.Count >= 6)
+        {
+            GraphSetup();
+        }
         Loader.SetActive(false);
 
     }
@@ -307,6 +310,7 @@ public class SnakeHistory : MonoBehaviour
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
         obj.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+        www.Dispose();
     }
     IEnumerator loadimage()
     {
@@ -316,6 +320,7 @@ public class SnakeHistory : MonoBehaviour
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
         playerpic.sprite = sprite;
+        www.Dispose();
     }
 
     [Serializable]

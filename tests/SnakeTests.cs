@@ -48,15 +48,18 @@ public class SnakeTests
         h.Run("call SnakeMarketList Snkmrktupdatelist");
         Assert.Equal(3, h.Obj("SnakeMarketList").transform.childCount);
         Assert.Equal("Snake Evening Grand", h.Text("SnakeMarketList/2/4"));
+        Assert.Single(h.Obj("SnkBannerContent").transform);
     }
 
     [Theory]
     [InlineData("SnakeMarketList/0", "21", Practice)]
     [InlineData("SnkBannerContent/0", "21", Practice)]
     [InlineData("SnakeMarketList/1", "22", "Hey!! Get ready to play. Rs: 20 will be deducted from your wallet for this snake market.")]
-    public void ChoosingAPlayableMarketOpensTheConfirmation(string click, string id, string message)
+    [InlineData("SnakeMarketList/0", "21", Practice, "")]
+    [InlineData("SnakeMarketList/1", "22", "Hey!! Get ready to play. Rs: 20 will be deducted from your wallet for this snake market.", "20.00")]
+    public void ChoosingAPlayableMarketOpensTheConfirmation(string click, string id, string message, string balance = "200.50")
     {
-        using var h = AtSnakeDashboard();
+        using var h = AtSnakeDashboard(balance);
         h.Run("click " + click);
         Assert.Equal(id, PlayerPrefs.GetString("active-snake-market-id"));
         Assert.True(h.Active("snkIntroNConfirmation"));
@@ -169,6 +172,16 @@ public class SnakeTests
     }
 
     [Fact]
+    public void AFailedGraphStillShowsTheHistoryAndHidesTheLoader()
+    {
+        using var h = AtSnakeDashboard();
+        h.Answer("graph", "{\"status\": false}");
+        h.Run("open snkStatistics");
+        Assert.Equal(2, h.Obj("SnakeHistory").transform.childCount);
+        Assert.False(h.Active("snkHistoryLoader"));
+    }
+
+    [Fact]
     public void PastResultsShowABlockPerMarketWithWaitingMarkOrRankers()
     {
         using var h = AtSnakeDashboard();
@@ -183,6 +196,19 @@ public class SnakeTests
         Assert.Equal("250", h.Text("SnakeResultList/1/2/3"));
         Assert.NotNull(h.Sprite("SnakeResultList/1/2/0"));
         Assert.Equal(System.DateTime.Now.Date.AddDays(-6).ToString("yyyy-MM-dd"), h.Text("fromDt"));
+    }
+
+    [Fact]
+    public void AFailedLoadKeepsTheTemplateForTheNextLoad()
+    {
+        using var h = AtSnakeDashboard();
+        var answer = File.ReadAllText(h.DataFolder + "/restapi/api/v1/snake-past-result.json");
+        File.Delete(h.DataFolder + "/restapi/api/v1/snake-past-result.json");
+        h.Run("open snkClosemrkthistry");
+        h.Answer("snake-past-result", answer);
+        h.Run("call SnakeResultList SnkResultlist");
+        Assert.False(h.Active("snkResultLoader"));
+        AssertOpenBlock(h, "SnakeResultList/0");
     }
 
     static void AssertOpenBlock(Harness h, string block)
