@@ -21,11 +21,13 @@ public class ScrbInbox : MonoBehaviour
     public GameObject scrbinbox;
     public TextMeshProUGUI msg_count;
 
-    void Start()
+    IEnumerator Start()
     {
-        StartCoroutine(getscrbinbox());
+        // The list loads first, then the unread count, and only then are the messages marked as
+        // read; the loader is hidden once the list is in.
+        yield return StartCoroutine(getscrbinbox());
+        yield return StartCoroutine(scrblinboxcount());
         StartCoroutine(changescrbinboxstatus());
-        StartCoroutine(scrblinboxcount());
     }
 
     IEnumerator getscrbinbox()

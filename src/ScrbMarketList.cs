@@ -314,10 +314,10 @@ public class ScrbMarketList : MonoBehaviour
 
             // Balance is stored as a decimal string such as "2349.02" and compared with the fee
             // unrounded; the fee is rounded for the message, so "49.50" shows as 50 by banker's
-            // rounding. An empty or non-numeric string throws here before any branch runs, even
-            // for free markets.
-            double wbal = System.Convert.ToDouble(wbalance); //2349.02 type
-            long ent = System.Convert.ToInt64(System.Convert.ToDouble(entryfee));
+            // rounding. An empty string, such as a balance not stored yet, counts as 0; a
+            // non-numeric one throws here before any branch runs, even for free markets.
+            double wbal = System.Convert.ToDouble(wbalance == "" ? "0" : wbalance); //2349.02 type
+            long ent = System.Convert.ToInt64(System.Convert.ToDouble(entryfee == "" ? "0" : entryfee));
             
 
             // Free markets skip the balance comparison entirely, though the fee is still parsed

@@ -17,11 +17,13 @@ public class SnakeInbox : MonoBehaviour
     public GameObject Loader, snkinbox;
     public TextMeshProUGUI msg_count;
     public List<SMInbox> SnkMsg;
-    void Start()
+    IEnumerator Start()
     {
         // The list loads first, then the unread count, and only then are the messages marked as
         // read, so the list and the count show them as they were before this visit.
-        StartCoroutine(getsnkinbox());
+        yield return StartCoroutine(getsnkinbox());
+        yield return StartCoroutine(snkinboxcount());
+        StartCoroutine(changesnkinboxstatus());
     }
 
     IEnumerator getsnkinbox()
@@ -74,8 +76,7 @@ public class SnakeInbox : MonoBehaviour
                 }
             }
         }
-        yield return snkinboxcount();
-        yield return changesnkinboxstatus();
+        // Both getsnkinbox and snkinboxcount hide the loader; Start runs them one after the other.
         Loader.SetActive(false);
     }
     IEnumerator changesnkinboxstatus()

@@ -58,6 +58,7 @@ public class ScrabbleTests
     [Theory]
     [InlineData("ScrbMarketList/0", "200.50", "11", Free, null)]
     [InlineData("BannerContent/0", "200.50", "11", Free, null)]
+    [InlineData("ScrbMarketList/0", "", "11", Free, null)]
     [InlineData("ScrbMarketList/1", "200.50", "12", Paid, null)]
     [InlineData("ScrbMarketList/1", "20", "12", Paid, null)]
     [InlineData("ScrbMarketList/1", "10", "", null, "your wallet balance is not sufficient to play this game")]

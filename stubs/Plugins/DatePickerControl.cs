@@ -7,7 +7,4 @@ public class DatePickerControl : MonoBehaviour
 {
     // The picked date; the picker starts on today.
     public DateTime fecha = DateTime.Today;
-
-    // The current year, which the picker's age checks compare against.
-    public int Year { get { return DateTime.Now.Year; } }
 }

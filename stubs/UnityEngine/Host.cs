@@ -246,7 +246,7 @@ namespace UnityEngine
                 if (!more)
                 {
                     c.stack.Pop();
-                    if (c.stack.Count == 0) c.done = true;
+                    if (c.stack.Count == 0) { c.done = true; ResumeWaiting(c); }
                     continue;
                 }
                 object yielded = top.Current;
@@ -256,6 +256,13 @@ namespace UnityEngine
                 if (yielded is WaitForSeconds w) c.waitUntil = Time.time + w.seconds;
                 return;
             }
+        }
+
+        // As in Unity, a coroutine that yielded another one resumes as soon as that one ends.
+        static void ResumeWaiting(Coroutine ended)
+        {
+            foreach (Coroutine c in coroutines.ToArray())
+                if (!c.done && ReferenceEquals(c.wait, ended)) Step(c);
         }
 
         static bool Ready(Coroutine c)
