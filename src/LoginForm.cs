@@ -370,9 +370,9 @@ public class LoginForm : MonoBehaviour
                             string msg = "Please check OTP sent to : " + mobile.text;
                             // The three consent toggles are cleared on every successful OTP
                             // request, so they must be ticked again before the OTP form opens.
-                            age.GetComponent<Toggle>().isOn = false;
-                            state.GetComponent<Toggle>().isOn = false;
-                            conditions.GetComponent<Toggle>().isOn = false;
+                            age.isOn = false;
+                            state.isOn = false;
+                            conditions.isOn = false;
                             // The terms panel is shown first. The OTP form opens only from
                             // AcceptTearmCondition once all three toggles are on.
                             Tearm.SetActive(true);
@@ -436,8 +436,7 @@ public class LoginForm : MonoBehaviour
                         JSONNode node = JSON.Parse(request.downloadHandler.text);
                         if (node["status"].ToString() == "true")
                         {
-                            CounterClock30sec cs = CounterClock30sec.Clock30;
-                            cs.restartstartClock();
+                            CounterClock30sec.Clock30.restartstartClock();
                             string msg = "OTP resend on your number :" + mobile.text;
                             UnityNativeToastsHelper.ShowLongToast(msg);
                             otpsentmsg.text = msg;
@@ -627,8 +626,6 @@ public class LoginForm : MonoBehaviour
             if (inputnewpin.text.Length == 4)
             {
                 string bearer = PlayerPrefs.GetString("bearertoken");
-                Dictionary<string, string> header = new Dictionary<string, string>();
-                header.Add("Authorization", bearer);
                 string url = "https://staging.games-portal.example/restapi/api/v1/set-mpin";
                 WWWForm form = new WWWForm();
                 form.AddField("mpin", inputnewpin.text);
@@ -989,12 +986,12 @@ public class LoginForm : MonoBehaviour
                     {
                         // DateTime.Parse reads the stored text with the current culture, so the
                         // stamp must have been written in a format that culture can parse back.
-                        DateTime competeddate = DateTime.Parse(redirectmarketgamedatetime);
+                        DateTime completedDate = DateTime.Parse(redirectmarketgamedatetime);
                         // A saved session goes straight back to a game dashboard only if the game
                         // finished less than ten seconds ago. For example, a stamp 4 seconds old
                         // returns to the dashboard, while one 12 seconds old falls through to the
                         // PIN check like any other launch.
-                        if ((DateTime.Now - competeddate).TotalSeconds < 10)
+                        if ((DateTime.Now - completedDate).TotalSeconds < 10)
                         {
                             if (redirectmarketgame == "scrabble")
                             {
