@@ -28,8 +28,8 @@ public class Androidnotifisms : MonoBehaviour
         androidNotification.LargeIcon = "icon_2";
         androidNotification.ShowTimestamp = true;
         androidNotification.FireTime = System.DateTime.Now.AddSeconds(0);
-        var tehnot = AndroidNotificationCenter.SendNotification(androidNotification, "ralravia_Score");
-        if (AndroidNotificationCenter.CheckScheduledNotificationStatus(tehnot) == NotificationStatus.Scheduled)
+        var notificationId = AndroidNotificationCenter.SendNotification(androidNotification, "ralravia_Score");
+        if (AndroidNotificationCenter.CheckScheduledNotificationStatus(notificationId) == NotificationStatus.Scheduled)
         {
             AndroidNotificationCenter.CancelAllNotifications();
             AndroidNotificationCenter.SendNotification(androidNotification, "ralravia_Score");

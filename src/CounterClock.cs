@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System; // Added for DateTime and TimeSpan
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
@@ -32,8 +32,8 @@ public class CounterClock : MonoBehaviour
       
         string bearertoken = PlayerPrefs.GetString("bearertoken");
         string marketid= PlayerPrefs.GetString("active-scrabble-market-id");
-        string borkenscrbmarket = "https://staging.api.example/restapi/api/v1/scrb-active-market-detail/" + marketid;
-        using (UnityWebRequest request = UnityWebRequest.Get(borkenscrbmarket))
+        string url = "https://staging.api.example/restapi/api/v1/scrb-active-market-detail/" + marketid;
+        using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
             request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
