@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 1-10: phone login, terms, OTP and its countdown, PIN set/verify/reset, start-up, back key.</summary>
+/// <summary>Phone login, terms, OTP and its countdown, PIN set/verify/reset, start-up, back key.</summary>
 public class LoginTests
 {
     static void ToOtpForm(Harness h)

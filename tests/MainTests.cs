@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using TMPro;
 using Xunit;
 
-/// <summary>Jobs 11-20: the main page (required field, refresh, unread count, logout, side menu) and the profile.</summary>
+/// <summary>The main page (required field, refresh, unread count, logout, side menu) and the profile.</summary>
 public class MainTests
 {
     [Theory]

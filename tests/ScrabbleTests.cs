@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Scrabble jobs 28-35 and 41: market list, choosing and confirming a market, the game clock and
+/// Scrabble: market list, choosing and confirming a market, the game clock and
 /// hand-back, score and leaderboard calls, leaderboard, awards, history with graph, and games
 /// opened from bundles.
 /// </summary>

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Snake contests (jobs 36-40), start-up (42), the offline notification (43) and the small UI
-/// parts (44), through the Portal scene against the server stand-in.
+/// Snake contests, start-up, the offline notification and the small UI parts, through the Portal
+/// scene against the server stand-in.
 /// </summary>
 public class SnakeTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Wallet and inbox: bank details, withdrawal, add money, transactions and the three inboxes (jobs 21-27).</summary>
+/// <summary>Wallet and inbox: bank details, withdrawal, add money, transactions and the three inboxes.</summary>
 public class WalletTests
 {
     const string Under = "Amount is under process and it will be cradited in your A/c";

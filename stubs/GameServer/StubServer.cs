@@ -1,5 +1,5 @@
 // Stand-in for the game's REST server (staging.*.example): answers each request with a file of its
-// data folder and records what was sent. Not the real server; see DESIGN.md "Game server stand-in".
+// data folder and records what was sent. Not the real server; the README tells how it answers.
 using System;
 using System.Collections.Generic;
 using System.IO;
