@@ -97,8 +97,7 @@ public class mainpage : MonoBehaviour
                     }
                     if (serverversion > mobileversion) {
 
-                        string appdownlod = userdetail["appversion"]["apk_path"].Value;
-                        appdownloadablelink = appdownlod;
+                        appdownloadablelink = userdetail["appversion"]["apk_path"].Value;
                         fieldpopup.SetActive(true);
                         headerfield.text = "Please Update your App";
                         subheaderfield.text = "New Feature Added Check now By Updating Ralravia App";
@@ -148,7 +147,7 @@ public class mainpage : MonoBehaviour
     {
         Debug.Log("requiredfield=" + requiredtextfield);
         Debug.Log("popinput=" + popinput.text);
-        bool vaild = false;
+        bool valid = false;
         string fieldwarndata = "";
         if (requiredtextfield == "name" || requiredtextfield == "nickname")
         {
@@ -158,18 +157,18 @@ public class mainpage : MonoBehaviour
                 if (popinput.text.Length >= 2)
                 {
 
-                    vaild = true;
+                    valid = true;
                 }
                 else
                 {
                     fieldwarndata = " Enter valid input field";
-                    vaild = false;
+                    valid = false;
                 }
             }
             else
             {
                 fieldwarndata = " Enter valid input field";
-                vaild = false;
+                valid = false;
             }
         }
         if (requiredtextfield == "email")
@@ -178,16 +177,16 @@ public class mainpage : MonoBehaviour
             string email = popinput.text;
             if (Regex.Match(email, emailpattern).Success)
             {
-                vaild = true;
+                valid = true;
             }
             else
             {
                 fieldwarndata = " Enter valid email Id ";
-                vaild = false;
+                valid = false;
             }
 
         }
-        if (vaild)
+        if (valid)
         {
 
             StartCoroutine(UpdateNow());
@@ -270,17 +269,16 @@ public class mainpage : MonoBehaviour
             }
             else
             {
-                JSONNode MMdata = JSON.Parse(request.downloadHandler.text);
-                if (MMdata["status"].ToString() == "true")
+                JSONNode jsonresponse = JSON.Parse(request.downloadHandler.text);
+                if (jsonresponse["status"].ToString() == "true")
                 {
-                    string unreadcount = MMdata["unread_count"].Value;
+                    string unreadcount = jsonresponse["unread_count"].Value;
                     msg_count.text = unreadcount;
                 }
                 else
                 {
                     msg_count.text = "0";
                 }
-                string msg = MMdata["message"].Value;
             }
         }
     }
