@@ -40,11 +40,11 @@ public class GetUserProfile : MonoBehaviour
         System.Threading.Thread.Sleep(500);
 
       
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/get-user-profile";
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
 
             if (request.result != UnityWebRequest.Result.Success)
@@ -65,9 +65,9 @@ public class GetUserProfile : MonoBehaviour
                 pplayercity.text = N["city_name"].Value;
                 pplayeremail.text = N["email"].Value;
 
-                string imageepath = N["profile_pic"].Value;
+                string imagepath = N["profile_pic"].Value;
                
-                yield return StartCoroutine(loadimage(imageepath));
+                yield return StartCoroutine(loadimage(imagepath));
 
                 
             }
@@ -78,16 +78,15 @@ public class GetUserProfile : MonoBehaviour
     }
 
 
-    IEnumerator loadimage(string imageeee)
+    IEnumerator loadimage(string imageurl)
     {
         Loader.SetActive(true);
-        WWW www = new WWW(imageeee);
+        WWW www = new WWW(imageurl);
         yield return www;
         Texture2D texture = www.texture;
         www.Dispose();
         // Pivot at the centre, 100 pixels per unit, matching the avatar list.
-        Sprite newSprite2 = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
-        defaultuseravtarimg.sprite = newSprite2;
+        defaultuseravtarimg.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
         Loader.SetActive(false);
     }
 
