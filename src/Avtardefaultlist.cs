@@ -30,12 +30,12 @@ public class Avtardefaultlist : MonoBehaviour
 
     IEnumerator loadavatarlist()
     {
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         // Sends the stored token as the raw Authorization value with no scheme prefix added here.
         string url = "https://staging.gameportal.example/restapi/api/v1/avatar-list";
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
             // Only connection errors are caught; HTTP error responses still reach the JSON parsing
             // below.
@@ -46,13 +46,12 @@ public class Avtardefaultlist : MonoBehaviour
             else
             {
                 JSONNode N = JSON.Parse(request.downloadHandler.text);
-                var status = N["status"].ToString();
 
                 Debug.Log(N["data"]);
 
 
                 // The first child is the template; it must exist before the list loads.
-                GameObject g1 = transform.GetChild(0).gameObject;
+                GameObject template = transform.GetChild(0).gameObject;
                 for (int i = 0; i < N["data"].Count; i++)
                 {
                     var avatarliststructure = N["data"][i];
@@ -68,7 +67,7 @@ public class Avtardefaultlist : MonoBehaviour
                     });
 
                     
-                    GameObject g = Instantiate(g1, transform);
+                    GameObject g = Instantiate(template, transform);
                     
                     // Buttons with an empty path keep the template's picture.
                     if (avatarimage != "")
@@ -83,7 +82,7 @@ public class Avtardefaultlist : MonoBehaviour
                     g.GetComponent<Button>().AddAvtarListener(i, ItemClicked);
                 }
                 // Destroyed after cloning so the template never shows as an extra avatar.
-                Destroy(g1);
+                Destroy(template);
             }
         }
     }
@@ -99,18 +98,18 @@ public class Avtardefaultlist : MonoBehaviour
         
     }
 
-    IEnumerator postuseravatar(string avaterid)
+    IEnumerator postuseravatar(string avatarid)
     {
         
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/update-user-avatar";
 
-        WWWForm form4 = new WWWForm();
-        form4.AddField("avatar_id", avaterid);
+        WWWForm form = new WWWForm();
+        form.AddField("avatar_id", avatarid);
 
-        using (UnityWebRequest request = UnityWebRequest.Post(url, form4))
+        using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
 
             yield return request.SendWebRequest();
 
