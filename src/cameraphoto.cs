@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class cameraphoto : MonoBehaviour
 {
     public Image image;
-    private Sprite myFirstSprite;
+    private Sprite shownSprite;
 
     public void OpenCameraToTakePhoto()
     {
@@ -32,8 +32,8 @@ public class cameraphoto : MonoBehaviour
                 // Pivot at the bottom-left corner, unlike the centred pivots elsewhere.
                 Sprite sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
                 // The previous photo's sprite and texture are shown no more.
-                if (myFirstSprite != null) { Destroy(myFirstSprite.texture); Destroy(myFirstSprite); }
-                myFirstSprite = sprite;
+                if (shownSprite != null) { Destroy(shownSprite.texture); Destroy(shownSprite); }
+                shownSprite = sprite;
                 image.sprite = sprite;
                 ImageUploader.Initialize()
                     .SetUrl(RootBazConstants.baseurl + "test-user-profile-pic")

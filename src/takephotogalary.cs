@@ -5,7 +5,7 @@ using UnityEngine.Networking;
 
 public class takephotogalary : MonoBehaviour {
 	public Image image;
-	private Sprite myFirstSprite;
+	private Sprite shownSprite;
 
 	public void Takepicture()
     {
@@ -53,8 +53,8 @@ public class takephotogalary : MonoBehaviour {
 
 				// The texture is kept alive because the displayed sprite still uses it; the previous
 				// pick's sprite and texture are shown no more and are destroyed.
-				if (myFirstSprite != null) { Destroy(myFirstSprite.texture); Destroy(myFirstSprite); }
-				myFirstSprite = sprite;
+				if (shownSprite != null) { Destroy(shownSprite.texture); Destroy(shownSprite); }
+				shownSprite = sprite;
 				image.sprite = sprite;
 
 				ImageUploader
