@@ -37,8 +37,7 @@ public class Dobselector : MonoBehaviour
 
     public void setdatedef()
     {
-        TextMeshPro tmpro = GetComponent<TextMeshPro>();
-        tmpro.SetText("2001-10-23");
+        GetComponent<TextMeshPro>().SetText("2001-10-23");
     }
 
     public void opendateselecter()
@@ -54,8 +53,7 @@ public class Dobselector : MonoBehaviour
     public void Disablepanel()
     {
         // Not zero-padded, so 5 March 2001 becomes "2001-3-5".
-        var fetchdateselctor = control.fecha.Year.ToString() + '-' + control.fecha.Month.ToString() + '-' + control.fecha.Day.ToString();
-        accessdob = fetchdateselctor;
+        accessdob = control.fecha.Year.ToString() + '-' + control.fecha.Month.ToString() + '-' + control.fecha.Day.ToString();
         datepicker.SetActive(false);
         
 
