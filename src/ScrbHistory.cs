@@ -56,7 +56,7 @@ public class ScrbHistory : MonoBehaviour
         StartCoroutine(getscrbHistory());
     }
 
-    IEnumerator gettest()
+    IEnumerator getgraph()
     {
         var url = "https://staging.gameapi.example/restapi/api/v1/graph";
         using (UnityWebRequest request = UnityWebRequest.Get(url))
@@ -79,8 +79,8 @@ public class ScrbHistory : MonoBehaviour
                 }
                 for (int j = 0; j < obj["xy"].Count; j++)
                 {
-                    int str = obj["xy"][j];
-                    xy.Add(str);
+                    int axisValue = obj["xy"][j];
+                    xy.Add(axisValue);
                 }
             }
         }
@@ -245,14 +245,14 @@ public class ScrbHistory : MonoBehaviour
                     GameObject go = prfb.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().gameObject;
                     StartCoroutine(loadicon(iconpath, go));
 
-                    GameObject gt = prfb.transform.GetChild(4).GetComponent<Image>().gameObject;
+                    GameObject rankimg = prfb.transform.GetChild(4).GetComponent<Image>().gameObject;
                     if (is_winner == "Yes")
                     {
-                        StartCoroutine(loadicon(rankicon, gt));
+                        StartCoroutine(loadicon(rankicon, rankimg));
                     }
                     else
                     {
-                        gt.SetActive(false);
+                        rankimg.SetActive(false);
                     }
 
                     if (status=="open")
@@ -270,14 +270,14 @@ public class ScrbHistory : MonoBehaviour
                 Destroy(scrbprefab);
             }
         }
-        yield return gettest();
+        yield return getgraph();
         if (ScrbGraph.Count >= 6 && xy.Count >= 6) GraphSetup();
         Loader.SetActive(false);
     }
 
-    IEnumerator loadicon(string imageeee, GameObject obj)
+    IEnumerator loadicon(string imageurl, GameObject obj)
     {
-        WWW www = new WWW(imageeee);
+        WWW www = new WWW(imageurl);
         yield return www;
         Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100f);
         obj.GetComponent<Image>().sprite = sprite;

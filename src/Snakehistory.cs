@@ -38,7 +38,7 @@ public class SnakeHistory : MonoBehaviour
     /// Fills ScrbGraph with date and score pairs and xy with axis labels. The history load waits for
     /// it, so GraphSetup reads these lists after this request has answered.
     /// </summary>
-    IEnumerator gettest()
+    IEnumerator getgraph()
     {
         string url = "https://staging.gamesite.example/restapi/api/v1/graph";
         using (UnityWebRequest request = UnityWebRequest.Get(url))
@@ -83,10 +83,10 @@ public class SnakeHistory : MonoBehaviour
     /// </summary>
     public void GraphSetup()
     {
-        List<string> dataSort = new List<string>();
+        List<string> dateList = new List<string>();
         foreach (var item in ScrbGraph)
         {
-            dataSort.Add(item.date.ToString());
+            dateList.Add(item.date.ToString());
             // ScoreList is never cleared, so a second call appends again and the circles keep
             // using the first six scores.
             ScoreList.Add(item.score);
@@ -98,32 +98,32 @@ public class SnakeHistory : MonoBehaviour
             if (obj.name == "Text Date(1)")
             {
                 Text textDate = obj.GetComponent<UnityEngine.UI.Text>();
-                textDate.text = dataSort[0];
+                textDate.text = dateList[0];
             }
             if (obj.name == "Text Date(2)")
             {
                 Text textDate = obj.GetComponent<UnityEngine.UI.Text>();
-                textDate.text = dataSort[1];
+                textDate.text = dateList[1];
             }
             if (obj.name == "Text Date(3)")
             {
                 Text textDate = obj.GetComponent<UnityEngine.UI.Text>();
-                textDate.text = dataSort[2];
+                textDate.text = dateList[2];
             }
             if (obj.name == "Text Date(4)")
             {
                 Text textDate = obj.GetComponent<UnityEngine.UI.Text>();
-                textDate.text = dataSort[3];
+                textDate.text = dateList[3];
             }
             if (obj.name == "Text Date(5)")
             {
                 Text textDate = obj.GetComponent<UnityEngine.UI.Text>();
-                textDate.text = dataSort[4];
+                textDate.text = dateList[4];
             }
             if (obj.name == "Text Date(6)")
             {
                 Text textDate = obj.GetComponent<UnityEngine.UI.Text>();
-                textDate.text = dataSort[5];
+                textDate.text = dateList[5];
             }
 
             // Score labels take the axis values from xy, not the graph scores, so they mark the
@@ -290,8 +290,8 @@ public class SnakeHistory : MonoBehaviour
             }
         }
         // This runs after the history request, even on a connection error, so the loader is always
-        // cleared, once gettest has finished. The graph is drawn only when it brought its six points.
-        yield return gettest();
+        // cleared, once getgraph has finished. The graph is drawn only when it brought its six points.
+        yield return getgraph();
         if (ScrbGraph.Count >= 6 && xy.Count >= 6)
         {
             GraphSetup();
@@ -303,9 +303,9 @@ public class SnakeHistory : MonoBehaviour
     /// Downloads an image from the URL and sets it as a sprite centred on obj's Image, at 100
     /// pixels per unit.
     /// </summary>
-    IEnumerator loadicon(string imageeee, GameObject obj)
+    IEnumerator loadicon(string imageurl, GameObject obj)
     {
-        WWW www = new WWW(imageeee);
+        WWW www = new WWW(imageurl);
         yield return www;
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
