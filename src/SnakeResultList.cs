@@ -86,13 +86,13 @@ public class SnakeResultList : MonoBehaviour
     /// </summary>
     public void snkclearresultlist()
     {
-        GameObject[] s = GameObject.FindGameObjectsWithTag("Snk_Result_history_tab");
-        foreach (GameObject ss in s)
+        GameObject[] rows = GameObject.FindGameObjectsWithTag("Snk_Result_history_tab");
+        foreach (GameObject row in rows)
         {
-            Destroy(ss);
+            Destroy(row);
         }
-        GameObject s1 = Instantiate(Snkhistorytabnew, transform);
-        s1.name = "Snk_Result_history_tab";
+        GameObject template = Instantiate(Snkhistorytabnew, transform);
+        template.name = "Snk_Result_history_tab";
 
     }
 
@@ -132,11 +132,10 @@ public class SnakeResultList : MonoBehaviour
                 {
                     var data_list = N["markets"][i];
                     string marketname = data_list["market_name"].Value;
-                    string entryfee = data_list["entry_fee"].Value;
                     string playercount = data_list["player_counter"].Value;
-                    string resuldate = data_list["result_date_time"].Value;
+                    string resultdate = data_list["result_date_time"].Value;
                     string myentryfee = data_list["entry_fee"].Value;
-                    string Id = data_list["status"].Value;
+                    string status = data_list["status"].Value;
                     string imgurl = data_list["icon_path"].Value;
                     String PlayerName = "";
                     String PlayerScore = "";
@@ -149,7 +148,7 @@ public class SnakeResultList : MonoBehaviour
                         marketname = marketname,
                         entryfee = myentryfee,
                         playercount = playercount,
-                        resulttime = resuldate,
+                        resulttime = resultdate,
 
                     });
 
@@ -160,14 +159,14 @@ public class SnakeResultList : MonoBehaviour
 
 
                     f.transform.GetChild(0).GetChild(1).GetComponent<TMP_Text>().text = marketname;
-                    f.transform.GetChild(0).GetChild(2).GetComponent<TMP_Text>().text = resuldate.ToString();
+                    f.transform.GetChild(0).GetChild(2).GetComponent<TMP_Text>().text = resultdate.ToString();
                     f.transform.GetChild(0).GetChild(3).GetComponent<TMP_Text>().text = myentryfee;
 
-                    // Id holds the market status. Only the exact string open counts as awaiting
+                    // Only the exact status string open counts as awaiting
                     // results; anything else, a missing status included, is treated as closed.
-                    if (Id.Equals("open"))
+                    if (status.Equals("open"))
                     {
-                        print("Waiting for result" + resuldate);
+                        print("Waiting for result" + resultdate);
                         f.transform.GetChild(0).GetChild(4).GetComponent<TMP_Text>().gameObject.SetActive(true);
                         // An open market gets one blank ranker row in place of winners, with the
                         // rank icon and the image under the reward text hidden.
@@ -243,7 +242,7 @@ public class SnakeResultList : MonoBehaviour
     /// Filtered load; its parameters hide the fields of the same names. As in the unfiltered load,
     /// the Winnerslist removal and the market icon load happen for every market.
     /// </summary>
-    IEnumerator getscrbresultwithpara(string fromDt, string ToDate, string option)
+    IEnumerator getsnkresultwithpara(string fromDt, string ToDate, string option)
     {
         Loader.SetActive(true);
         buttonapplyfilter.GetComponent<UnityEngine.UI.Button>().interactable = false;
@@ -287,11 +286,10 @@ public class SnakeResultList : MonoBehaviour
                 {
                     var data_list = N["markets"][i];
                     string marketname = data_list["market_name"].Value;
-                    string entryfee = data_list["entry_fee"].Value;
                     string playercount = data_list["player_counter"].Value;
-                    string resuldate = data_list["result_date_time"].Value;
+                    string resultdate = data_list["result_date_time"].Value;
                     string myentryfee = data_list["entry_fee"].Value;
-                    string Id = data_list["status"].Value;
+                    string status = data_list["status"].Value;
                    string imgurl = data_list["icon_path"].Value;
                     String PlayerName = "";
                     String PlayerScore = "";
@@ -303,7 +301,7 @@ public class SnakeResultList : MonoBehaviour
                         marketname = marketname,
                         entryfee = myentryfee,
                         playercount = playercount,
-                        resulttime = resuldate,
+                        resulttime = resultdate,
 
                     });
 
@@ -312,13 +310,13 @@ public class SnakeResultList : MonoBehaviour
                     GameObject f = Instantiate(Snkhistorytab, transform);
 
                     f.transform.GetChild(0).GetChild(1).GetComponent<TMP_Text>().text = marketname;
-                    f.transform.GetChild(0).GetChild(2).GetComponent<TMP_Text>().text = resuldate.ToString();
+                    f.transform.GetChild(0).GetChild(2).GetComponent<TMP_Text>().text = resultdate.ToString();
 
                     f.transform.GetChild(0).GetChild(3).GetComponent<TMP_Text>().text = myentryfee;
 
-                    if (Id.Equals("open"))
+                    if (status.Equals("open"))
                     {
-                        print("Waiting for result" + resuldate);
+                        print("Waiting for result" + resultdate);
                         f.transform.GetChild(0).GetChild(4).GetComponent<TMP_Text>().gameObject.SetActive(true);
                         GameObject f5 = Instantiate(Snkhistorytabchild, f.transform);
                         f5.transform.GetChild(1).GetComponent<TMP_Text>().text = "";
@@ -384,10 +382,10 @@ public class SnakeResultList : MonoBehaviour
     {
         if (imgurl != "" || imgurl != null)
         {
-            GameObject extra = g.transform.GetChild(0).GetComponent<Image>().gameObject;
+            GameObject image = g.transform.GetChild(0).GetComponent<Image>().gameObject;
             WWW www = new WWW(imgurl);
             yield return www;
-            extra.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+            image.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
             www.Dispose();
         }
 
@@ -400,10 +398,10 @@ public class SnakeResultList : MonoBehaviour
     {
         if (imgurl != "" || imgurl != null)
         {
-            GameObject extra = g.transform.GetChild(0).GetChild(0).GetComponent<Image>().gameObject;
+            GameObject image = g.transform.GetChild(0).GetChild(0).GetComponent<Image>().gameObject;
             WWW www = new WWW(imgurl);
             yield return www;
-            extra.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+            image.GetComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
             www.Dispose();
         }
 
@@ -460,7 +458,7 @@ public class SnakeResultList : MonoBehaviour
             }
 
 
-            StartCoroutine(getscrbresultwithpara(fromDt.text, ToDate.text, option));
+            StartCoroutine(getsnkresultwithpara(fromDt.text, ToDate.text, option));
 
 
 
