@@ -46,23 +46,23 @@ public class Bankdetails : MonoBehaviour
         amountss.SetActive(true);
         email.text = PlayerPrefs.GetString("email");
         // Balance is stored as text and rounded down, so "125.75" shows as 125.
-        long amon = System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance"))));
-        amount.text = amon.ToString() ;
+        long balance = System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance"))));
+        amount.text = balance.ToString() ;
         StartCoroutine(GetBankDetails());
         Debug.Log("Data save Bank details");
     }
 
     public void Getuserinput()
     {
-        double amon = System.Convert.ToDouble(amount.text);
+        double withdrawAmount = System.Convert.ToDouble(amount.text);
         // The same floored balance is the limit in both this check and the withdrawal validation.
-        if (System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance")))) < amon)
+        if (System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance")))) < withdrawAmount)
         {
  
-            Debug.Log("can not  Withdrawl Amount=" + amon.ToString());
+            Debug.Log("can not  Withdrawl Amount=" + withdrawAmount.ToString());
             return;
         }
-        Debug.Log("can Withdrawl Amount=" + amon.ToString());
+        Debug.Log("can Withdrawl Amount=" + withdrawAmount.ToString());
     }
 
     public void Savebankdetail()
@@ -128,8 +128,8 @@ public class Bankdetails : MonoBehaviour
         }
         else
         {
-            double amon = System.Convert.ToDouble(amount.text);
-            if (System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance")))) < amon)
+            double withdrawAmount = System.Convert.ToDouble(amount.text);
+            if (System.Convert.ToInt64(System.Math.Floor(System.Convert.ToDouble(PlayerPrefs.GetString("winningbalance")))) < withdrawAmount)
             {
                 msg = " Withdrowl amount is to high ";
                 val = false;
@@ -165,12 +165,12 @@ public class Bankdetails : MonoBehaviour
     IEnumerator GetBankDetails()
     {
         Loader.SetActive(true);
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/get-user-bank-details";
 
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
 
             yield return request.SendWebRequest();
 
@@ -207,7 +207,7 @@ public class Bankdetails : MonoBehaviour
     IEnumerator UpdateBankDetails()
     {
         Loader.SetActive(true);
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/save-user-bank-details";
 
         WWWForm form4 = new WWWForm();
@@ -217,7 +217,7 @@ public class Bankdetails : MonoBehaviour
 
         using (UnityWebRequest request = UnityWebRequest.Post(url, form4))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
 
             yield return request.SendWebRequest();
 
@@ -262,7 +262,7 @@ public class Bankdetails : MonoBehaviour
     IEnumerator WithdrowlAmount()
     {
         Loader.SetActive(true);
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/widthdraw-amount";
 
         WWWForm form4 = new WWWForm();
@@ -274,7 +274,7 @@ public class Bankdetails : MonoBehaviour
 
         using (UnityWebRequest request = UnityWebRequest.Post(url, form4))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
 
             yield return request.SendWebRequest();
 
