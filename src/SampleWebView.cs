@@ -22,7 +22,7 @@ public class SampleWebView : MonoBehaviour
 
     public void webviewdisplay()
     {
-        StartCoroutine(Startss());
+        StartCoroutine(OpenWebView());
     }
     public void WebClose()
     {
@@ -31,7 +31,7 @@ public class SampleWebView : MonoBehaviour
         Destroy(webViewObject.gameObject);
         webViewObject.SetVisibility(false);
     }
-    IEnumerator Startss()
+    IEnumerator OpenWebView()
     {
         Loader.SetActive(true);
         string userid = PlayerPrefs.GetString("userid");
@@ -66,10 +66,8 @@ public class SampleWebView : MonoBehaviour
             },
             ld: (msg) =>
             {
-                string s1 = msg;
-
-                string s2 = "https://staging.playzone.example/payment/success";
-                if (s1 == s2)
+                string successUrl = "https://staging.playzone.example/payment/success";
+                if (msg == successUrl)
                 {
                     WebClose();
                     RazorPayPaymentPanel.SetActive(false);
