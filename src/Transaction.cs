@@ -55,22 +55,19 @@ public class Transaction : MonoBehaviour
             {
                 var N = SimpleJSON.JSON.Parse(request.downloadHandler.text);
 
-              GameObject f = transform.GetChild(0).gameObject;
+              GameObject template = transform.GetChild(0).gameObject;
                 // Clones copy the template's active state, so it is activated before cloning, and
                 // only when there is at least one transaction.
                 if (N["data"]["transactions"].Count > 0) {
-                    f.SetActive(true);
+                    template.SetActive(true);
                 }
                 for (int i = 0; i < N["data"]["transactions"].Count; i++)
                 {
                     var data_list = N["data"]["transactions"][i];
                     Debug.Log("transc=" + data_list);
-                    // ToString gives the JSON form, quotes included, unlike Value.
-                    string Type = data_list["type"].ToString();
                     JSONNode IdD = (JSONNode)data_list["id"].Value;
-                    // Despite its name, amount holds the type field. It fills UTrans.type and
-                    // decides debit or credit below.
-                    string amount = data_list["type"].Value;
+                    // The type field fills UTrans.type and decides debit or credit below.
+                    string transactionType = data_list["type"].Value;
                     JSONNode amountJs = (JSONNode)data_list["amount"].Value;
                     JSONNode datetimeJs = (JSONNode)data_list["transactiondate"].Value;
                     string transactedvia = data_list["transaction_by"].Value;
@@ -78,29 +75,29 @@ public class Transaction : MonoBehaviour
                     UTransclist.Add(new UTrans
                     {
                         id = IdD,
-                        type = amount,
+                        type = transactionType,
                         amount = amountJs,
                         datetime = datetimeJs,
                         tvia = transactedvia
                     });
 
-                    GameObject f5 = Instantiate(f, transform);
-                    f5.transform.GetChild(0).GetComponent<TMP_Text>().text = datetimeJs;
-                    f5.transform.GetChild(1).GetComponent<TMP_Text>().text = transactedvia;
-                    f5.transform.GetChild(2).GetComponent<TMP_Text>().text = "Rs "+amountJs;
+                    GameObject row = Instantiate(template, transform);
+                    row.transform.GetChild(0).GetComponent<TMP_Text>().text = datetimeJs;
+                    row.transform.GetChild(1).GetComponent<TMP_Text>().text = transactedvia;
+                    row.transform.GetChild(2).GetComponent<TMP_Text>().text = "Rs "+amountJs;
 
                     string debit = "debit";
                    // Only the exact lowercase debit shows child 3. Any other value, an empty one
                    // included, shows child 4 as a credit.
-                   if (amount == debit) {
+                   if (transactionType == debit) {
                         Debug.Log("From if debit ");
-                        f5.transform.GetChild(3).GetComponent<TMP_Text>().gameObject.SetActive(true);
-                        f5.transform.GetChild(4).GetComponent<TMP_Text>().gameObject.SetActive(false);
+                        row.transform.GetChild(3).GetComponent<TMP_Text>().gameObject.SetActive(true);
+                        row.transform.GetChild(4).GetComponent<TMP_Text>().gameObject.SetActive(false);
                     } else
                     {
                         Debug.Log("From else Cradit ");
-                        f5.transform.GetChild(3).GetComponent<TMP_Text>().gameObject.SetActive(false);
-                        f5.transform.GetChild(4).GetComponent<TMP_Text>().gameObject.SetActive(true);
+                        row.transform.GetChild(3).GetComponent<TMP_Text>().gameObject.SetActive(false);
+                        row.transform.GetChild(4).GetComponent<TMP_Text>().gameObject.SetActive(true);
                     }
 
 
@@ -108,7 +105,7 @@ public class Transaction : MonoBehaviour
                 }
                 // With no transactions, the inactive template is simply removed. On a connection
                 // error this is skipped and the template stays.
-                Destroy(f);
+                Destroy(template);
             }
         }
         Loader.SetActive(false);
