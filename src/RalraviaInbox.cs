@@ -37,11 +37,11 @@ public class RalraviaInbox : MonoBehaviour
     IEnumerator getscrbinbox()
     {
         Loader.SetActive(true);
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/users-inbox";
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
 
             if (request.result != UnityWebRequest.Result.Success)
@@ -72,8 +72,7 @@ public class RalraviaInbox : MonoBehaviour
                         });
                         GameObject g = Instantiate(ralraviainbox, transform);
                         // The row's first child must carry a TMP_Text for the message.
-                        GameObject g1 = g.transform.GetChild(0).gameObject;
-                        g1.GetComponent<TMP_Text>().text = scrbmsg;
+                        g.transform.GetChild(0).gameObject.GetComponent<TMP_Text>().text = scrbmsg;
                     }
                    // Removes the template after cloning so only real messages are listed.
                    Destroy(ralraviainbox);
@@ -86,11 +85,11 @@ public class RalraviaInbox : MonoBehaviour
     IEnumerator changescrbinboxstatus()
     {
         
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/change-inbox-msg-status";
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
 
         }
@@ -103,11 +102,11 @@ public class RalraviaInbox : MonoBehaviour
     IEnumerator bazinboxcount()
     {
         
-        string beartertoken = PlayerPrefs.GetString("bearertoken");
+        string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/users-inbox-count";
         using (UnityWebRequest request = UnityWebRequest.Get(url))
         {
-            request.SetRequestHeader("Authorization", beartertoken);
+            request.SetRequestHeader("Authorization", bearertoken);
             yield return request.SendWebRequest();
 
             if (request.result != UnityWebRequest.Result.ConnectionError)
@@ -123,8 +122,6 @@ public class RalraviaInbox : MonoBehaviour
                 {
                     msg_count.text = "0";
                 }
-                var msg = N["message"].Value;
-
             }
 
         }
