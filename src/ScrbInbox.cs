@@ -26,7 +26,7 @@ public class ScrbInbox : MonoBehaviour
         // The list loads first, then the unread count, and only then are the messages marked as
         // read; the loader is hidden once the list is in.
         yield return StartCoroutine(getscrbinbox());
-        yield return StartCoroutine(scrblinboxcount());
+        yield return StartCoroutine(scrbinboxcount());
         StartCoroutine(changescrbinboxstatus());
     }
 
@@ -94,7 +94,7 @@ public class ScrbInbox : MonoBehaviour
         }
     }
 
-    IEnumerator scrblinboxcount()
+    IEnumerator scrbinboxcount()
     {
         var token = PlayerPrefs.GetString("bearertoken");
         var url = "https://staging.gameapi.example/restapi/api/v1/users-inbox-count";
@@ -117,8 +117,6 @@ public class ScrbInbox : MonoBehaviour
                 {
                     msg_count.text = "";
                 }
-
-                var status = obj["message"].Value;
             }
         }
         Loader.SetActive(false);
