@@ -69,8 +69,8 @@ public class SnakeInbox : MonoBehaviour
                             is_read = is_read,
 
                         });
-                        TMP_Text dateInbox = Instantiate(snkinbox, transform).transform.GetChild(0).GetComponent<TMP_Text>();
-                        dateInbox.text = msg;
+                        TMP_Text messageText = Instantiate(snkinbox, transform).transform.GetChild(0).GetComponent<TMP_Text>();
+                        messageText.text = msg;
                     }
                     Destroy(snkinbox);
                 }
