@@ -119,15 +119,15 @@ public class ScrbMarketList : MonoBehaviour
                 {
                     JSONNode scrbd = N["market"][i];
                     Debug.Log(scrbd);
-                    string scrbid = (string)scrbd["id"].Value,
-                            scrbmarketdatetime = (string)scrbd["market_datetime"].Value, 
-                            scrbplaytime = (string)scrbd["play_time"].Value,
-                            scrbmarketname = (string)scrbd["market_name"].Value,
-                            scrbroom_size = (string)scrbd["room_size"].Value,                        
-                            scrbentryfee = (string)scrbd["entry_fee"].Value,
+                    string scrbid = scrbd["id"].Value,
+                            scrbmarketdatetime = scrbd["market_datetime"].Value, 
+                            scrbplaytime = scrbd["play_time"].Value,
+                            scrbmarketname = scrbd["market_name"].Value,
+                            scrbroom_size = scrbd["room_size"].Value,                        
+                            scrbentryfee = scrbd["entry_fee"].Value,
                             scrbtype = scrbd["type"].Value,
-                            scrbwinamount = (string)scrbd["winning_amount"].Value,
-                            scrbtarget = (string)scrbd["target"].Value,
+                            scrbwinamount = scrbd["winning_amount"].Value,
+                            scrbtarget = scrbd["target"].Value,
                             scrbbanner = scrbd["banner_image"].Value,
                             scrmarketdatetime = "Date "+scrbd["market_date"].Value+" Time "+scrbd["market_time"].Value;
                     
@@ -404,7 +404,7 @@ public class ScrbMarketList : MonoBehaviour
                 if(mystatus == "true"){
                     string yourScore = PlayerPrefs.GetString("active-scrabble-play-id");
                     string sceneName = "scrabbleblackwhite";
-                    string play_id = (string)N["play_id"].Value;
+                    string play_id = N["play_id"].Value;
                     // As with the market id, GetString never returns null, so the else branch
                     // always runs; both branches end up storing play_id and loading the same
                     // scene.
@@ -491,10 +491,10 @@ public class ScrbMarketList : MonoBehaviour
                     for (var i = 0; i < N["data"].Count; i++)
                     {
                         JSONNode scrbd = N["data"][i];
-                        string scrbid = (string)scrbd["id"].Value,
-                               scrbplayername = (string)scrbd["playername"].Value, 
-                               scrbscore = (string)scrbd["score"].Value,
-                               scrbis_active = (string)scrbd["is_active"].Value;
+                        string scrbid = scrbd["id"].Value,
+                               scrbplayername = scrbd["playername"].Value, 
+                               scrbscore = scrbd["score"].Value,
+                               scrbis_active = scrbd["is_active"].Value;
                         
                         ScrbLeaderBoardList.Add(new SMLeaderBoard{
                             id = scrbid, 
