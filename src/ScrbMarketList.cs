@@ -112,7 +112,6 @@ public class ScrbMarketList : MonoBehaviour
                 // below is cloned from it, and it is destroyed once the loop ends.
                 buttonTemplate =  transform.GetChild(0).gameObject; 
                 
-                int j=1;
                 ScrbMarketlist.Clear();
                 ScrbBannerslist.Clear();
                 for (var i = 0; i < N["market"].Count; i++)
@@ -195,7 +194,6 @@ public class ScrbMarketList : MonoBehaviour
 
                     // using thumbnail image from normal call is not working need to make http call which is done in below code
                     StartCoroutine(loadimage(imgurl,newButton));
-                    j++;
               
                 }  
                 // The template is destroyed after cloning, so a second call to getscrbmarket would
@@ -245,16 +243,16 @@ public class ScrbMarketList : MonoBehaviour
     
     }
     
-     IEnumerator loadbanner(string imgurl, GameObject extra){
+     IEnumerator loadbanner(string imgurl, GameObject banner){
         WWW www = new WWW(imgurl);
             yield return www;
             Sprite tempSprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
-            extra.transform.GetComponent<Image>().sprite = tempSprite;
+            banner.transform.GetComponent<Image>().sprite = tempSprite;
             www.Dispose();
     }
     
     IEnumerator loadimage(string[] imgurl, GameObject g){
-        GameObject extra = g.transform.GetChild(0).GetComponent<Image>().gameObject; 
+        GameObject icon = g.transform.GetChild(0).GetComponent<Image>().gameObject; 
         // Writes into animatedimages by index, so the AnimationimgGIF array must already hold at
         // least three slots; icon_pic1..3 always give exactly three URLs.
         for (int i = 0; i < imgurl.Length;i++){
@@ -262,7 +260,7 @@ public class ScrbMarketList : MonoBehaviour
             yield return www;
             Sprite tempSprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
                 
-            extra.GetComponent<AnimationimgGIF>().animatedimages[i] = tempSprite;
+            icon.GetComponent<AnimationimgGIF>().animatedimages[i] = tempSprite;
             www.Dispose();
         }
         
@@ -274,7 +272,6 @@ public class ScrbMarketList : MonoBehaviour
         // twice from the list; banner clicks have no such check.
         if(!Loader.activeInHierarchy){
             Debug.Log("------------item " + itemIndex.ToString() + " clicked---------------");
-            string wbalance = PlayerPrefs.GetString("walletbalance");                       
             string entryfee = ScrbMarketlist[itemIndex].entryfee;                        
             string id = ScrbMarketlist[itemIndex].id;                       
             string type = ScrbMarketlist[itemIndex].type;
@@ -402,21 +399,20 @@ public class ScrbMarketList : MonoBehaviour
                 // but not the quoted string "true", which would serialise with quotes.
                 string mystatus = N["status"].ToString();
                 if(mystatus == "true"){
-                    string yourScore = PlayerPrefs.GetString("active-scrabble-play-id");
+                    string active_play_id = PlayerPrefs.GetString("active-scrabble-play-id");
                     string sceneName = "scrabbleblackwhite";
                     string play_id = N["play_id"].Value;
                     // As with the market id, GetString never returns null, so the else branch
                     // always runs; both branches end up storing play_id and loading the same
                     // scene.
-                    if(yourScore == null){
+                    if(active_play_id == null){
                         Loadingpage.SetActive(true);
                         // set new play id else change current play id. 
                         PlayerPrefs.SetString("active-scrabble-play-id", play_id);
                         // ChangeSceneWithButton is created with new rather than taken from a
                         // GameObject; this only works while LoadScene uses no instance state tied
                         // to the scene.
-                        ChangeSceneWithButton choosen_scene = new ChangeSceneWithButton();
-                        choosen_scene.LoadScene(sceneName);
+                        new ChangeSceneWithButton().LoadScene(sceneName);
                        
                         Debug.Log("player Scrabble Loading done in if");
                     }else{
@@ -424,8 +420,7 @@ public class ScrbMarketList : MonoBehaviour
                         PlayerPrefs.SetString("active-scrabble-play-id", "");
                         PlayerPrefs.SetString("active-scrabble-play-id", play_id);
                         //cleaning the scrabble_play_id, and setting new
-                        ChangeSceneWithButton choosen_scene = new ChangeSceneWithButton();
-                        choosen_scene.LoadScene(sceneName);
+                        new ChangeSceneWithButton().LoadScene(sceneName);
                         Debug.Log("player Scrabble Loading done in elses");
                     }
                 }else{
@@ -440,7 +435,6 @@ public class ScrbMarketList : MonoBehaviour
     
     IEnumerator getscrbupdatescore(){
         string token = PlayerPrefs.GetString("bearertoken");
-        string open_market_id = PlayerPrefs.GetString("active-scrabble-market-id");
         string play_id = PlayerPrefs.GetString("active-scrabble-play-id");
         // The score sent is fixed at 120 whatever the game result.
         int score = 120;
