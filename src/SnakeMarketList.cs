@@ -123,7 +123,7 @@ public class SnakeMarketList : MonoBehaviour
             }
             else
             {
-                JSONNode scrabblemarketreposnse = JSON.Parse(request.downloadHandler.text);
+                JSONNode snkmarketresponse = JSON.Parse(request.downloadHandler.text);
                 // The first child is the row template; every market row is cloned from it, and it
                 // is destroyed once the loop ends, so this coroutine can only build rows once per
                 // template.
@@ -132,18 +132,17 @@ public class SnakeMarketList : MonoBehaviour
                 SnkBannerslist.Clear();
                 // A missing "market" key gives a count of zero, so no rows are built. The template
                 // is still destroyed afterwards.
-                for (int i = 0; i < scrabblemarketreposnse["market"].Count; i++)
+                for (int i = 0; i < snkmarketresponse["market"].Count; i++)
                 {
-                    JSONNode snkmarketitem = scrabblemarketreposnse["market"][i];
+                    JSONNode snkmarketitem = snkmarketresponse["market"][i];
                     Debug.Log(snkmarketitem);
                     JSONNode snkid = snkmarketitem["id"].Value;
                     JSONNode snkdatetime = snkmarketitem["market_datetime"].Value;
                     JSONNode snkplaytime = snkmarketitem["play_time"].Value;
                     JSONNode snkname = snkmarketitem["market_name"].Value;
-                    JSONNode snkstaroom = snkmarketitem["room_size"].Value;
+                    JSONNode snkroom_size = snkmarketitem["room_size"].Value;
                     string snkeventtype = snkmarketitem["type"].Value;
                     string snk_banner_available = snkmarketitem["is_banner"].Value;
-                    JSONNode snkimage = snkmarketitem["image"].Value;
                     JSONNode snkentryfee = snkmarketitem["entry_fee"].Value;
                     JSONNode snkwinamount = snkmarketitem["winning_amount"].Value;
                     JSONNode snktarget = snkmarketitem["target"].Value;
@@ -180,7 +179,7 @@ public class SnakeMarketList : MonoBehaviour
                         playtime = snkplaytime,
                         marketname = snkname,
                         entryfee = snkentryfee,
-                        room_size = snkstaroom,
+                        room_size = snkroom_size,
                         type = snkeventtype,
                         winamount = snkwinamount,
                         target = snktarget,
@@ -241,12 +240,12 @@ public class SnakeMarketList : MonoBehaviour
         int counter = SnkBannerslist.Count;
         if (counter > 0)
         {
-            GameObject bannercontent = BannerContent.transform.GetChild(0).gameObject;
+            GameObject bannertemplate = BannerContent.transform.GetChild(0).gameObject;
             GameObject bannerinstance;
             for (int i = 0; i < counter; i++)
             {
                 string bimageurl = SnkBannerslist[i].banner;
-                bannerinstance = GameObject.Instantiate(bannercontent, BannerContent.transform);
+                bannerinstance = GameObject.Instantiate(bannertemplate, BannerContent.transform);
                 StartCoroutine(loadbanner(bimageurl, bannerinstance));
                 // The banner index i lines up with SnkBannerslist because the clones are made in
                 // list order.
@@ -254,29 +253,29 @@ public class SnakeMarketList : MonoBehaviour
             }
             // The banner template is removed only when at least one banner was cloned. With an
             // empty banner list it stays in place.
-            Destroy(bannercontent);
+            Destroy(bannertemplate);
         }
     }
-    IEnumerator loadbanner(string imgurl, GameObject extra)
+    IEnumerator loadbanner(string imgurl, GameObject banner)
     {
         WWW www = new WWW(imgurl);
         yield return www;
         // The sprite uses the full texture with a centred pivot at 100 pixels per unit.
         Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
-        extra.transform.GetComponent<Image>().sprite = sprite;
+        banner.transform.GetComponent<Image>().sprite = sprite;
         www.Dispose();
     }
     IEnumerator loadimage(string[] imgurl, GameObject g)
     {
         // All three icons go to the same AnimationimgGIF on child 0, one frame per url, loaded one
         // after another.
-        GameObject extra = g.transform.GetChild(0).GetComponent<Image>().gameObject;
+        GameObject icon = g.transform.GetChild(0).GetComponent<Image>().gameObject;
         for (int i = 0; i < imgurl.Length; i++)
         {
             WWW www = new WWW(imgurl[i]);
             yield return www;
             Sprite sprite = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100);
-            extra.GetComponent<AnimationimgGIF>().animatedimages[i] = sprite;
+            icon.GetComponent<AnimationimgGIF>().animatedimages[i] = sprite;
             www.Dispose();
         }
     }
@@ -286,7 +285,6 @@ public class SnakeMarketList : MonoBehaviour
         if (Loader.activeInHierarchy == false)
         {
             Debug.Log("------------item " + itemIndex.ToString() + " clicked---------------");
-            string lastamount = PlayerPrefs.GetString("walletbalance");
             string fee = SnkMarketlist[itemIndex].entryfee;
             string id = SnkMarketlist[itemIndex].id;
             string type = SnkMarketlist[itemIndex].type;
@@ -331,7 +329,7 @@ public class SnakeMarketList : MonoBehaviour
         // the balance rounded down so that it never counts as more than it is; an empty string,
         // such as a balance not stored yet, counts as 0. A non-numeric string throws here, before
         // any panel changes.
-        long walib = Convert.ToInt64(Math.Floor(Convert.ToDouble(lastamount == "" ? "0" : lastamount)));
+        long balance = Convert.ToInt64(Math.Floor(Convert.ToDouble(lastamount == "" ? "0" : lastamount)));
         long itemfee = Convert.ToInt64(Convert.ToDouble(entryfee == "" ? "0" : entryfee)); //item fee in mrkt;
         // Free markets skip the balance comparison entirely, but the fee string is still parsed
         // above.
@@ -353,7 +351,7 @@ public class SnakeMarketList : MonoBehaviour
             SnkMarketpanel.SetActive(true);
             IntroNConfirmation.SetActive(true);
         }
-        else if (walib >= itemfee)
+        else if (balance >= itemfee)
         {
             ralraviapanel.SetActive(true);
             IntroNConfirmation.SetActive(true);
@@ -425,11 +423,11 @@ public class SnakeMarketList : MonoBehaviour
                 JSONNode responseobj = JSON.Parse(request.downloadHandler.text);
                 // ToString() on a SimpleJSON node gives its JSON text. A JSON string "true" would
                 // come out with quotes, so only a bare boolean true passes this check.
-                string statu = responseobj["status"].ToString();
+                string status = responseobj["status"].ToString();
                 // The play id is kept for score uploads, which read it back from
                 // "active-snake-play-id".
-                JSONNode watingplayer = responseobj["play_id"].Value;
-                if (statu == "true")
+                JSONNode play_id = responseobj["play_id"].Value;
+                if (status == "true")
                 {
 
                     string active_play_id = PlayerPrefs.GetString("active-snake-play-id");
@@ -438,9 +436,8 @@ public class SnakeMarketList : MonoBehaviour
                     if (active_play_id == null)
                     {
                         Loadingpage.SetActive(true);
-                        PlayerPrefs.SetString("active-snake-play-id", watingplayer);
-                        ChangeSceneWithButton LoadScn = new ChangeSceneWithButton();
-                        LoadScn.LoadScene(nextscene);
+                        PlayerPrefs.SetString("active-snake-play-id", play_id);
+                        new ChangeSceneWithButton().LoadScene(nextscene);
                         Debug.Log("player snake Loading done in if");
 
                     }
@@ -450,9 +447,8 @@ public class SnakeMarketList : MonoBehaviour
                         // The stored play id is overwritten with the new one before the game scene
                         // loads, so the next score upload targets this session.
                         PlayerPrefs.SetString("active-snake-play-id", "");
-                        PlayerPrefs.SetString("active-snake-play-id", watingplayer);
-                        ChangeSceneWithButton LoadScn = new ChangeSceneWithButton();
-                        LoadScn.LoadScene(nextscene);
+                        PlayerPrefs.SetString("active-snake-play-id", play_id);
+                        new ChangeSceneWithButton().LoadScene(nextscene);
                         Debug.Log("player snake Loading done in elses");
 
 
@@ -472,7 +468,6 @@ public class SnakeMarketList : MonoBehaviour
     IEnumerator getsnkupdatescore()
     {
         string bearer_token = PlayerPrefs.GetString("bearertoken");
-        string open_market_id = PlayerPrefs.GetString("active-snake-market-id");
         string play_id = PlayerPrefs.GetString("active-snake-play-id");
         // The uploaded score is the fixed value 120, sent with the stored play id.
         int userscore = 120;
@@ -494,7 +489,6 @@ public class SnakeMarketList : MonoBehaviour
             else
             {
                 JSONNode responseobj = JSON.Parse(request.downloadHandler.text);
-                string statu = responseobj["status"].Value;
             }
         }
     }
