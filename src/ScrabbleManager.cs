@@ -85,11 +85,11 @@ public class ScrabbleManager : MonoBehaviour
                             playerimg = playerprofileimg,
                             rankimg = rankimg,
                         });
-                        GameObject riow1 = Instantiate(mainrow, transform);
-                        riow1.transform.GetChild(1).GetComponent<TMP_Text>().text = playername;
-                        GameObject rowrankiamge = riow1.transform.GetChild(3).GetComponent<Image>().gameObject ;
-                        GameObject rowplayerimg = riow1.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().gameObject ;
-                        StartCoroutine(loadrankimage(rankimg, rowrankiamge));
+                        GameObject row = Instantiate(mainrow, transform);
+                        row.transform.GetChild(1).GetComponent<TMP_Text>().text = playername;
+                        GameObject rowrankimage = row.transform.GetChild(3).GetComponent<Image>().gameObject ;
+                        GameObject rowplayerimg = row.transform.GetChild(0).GetChild(0).GetChild(0).GetComponent<Image>().gameObject ;
+                        StartCoroutine(loadrankimage(rankimg, rowrankimage));
                         StartCoroutine(loadrankimage(playerprofileimg, rowplayerimg));
                         
                     }
@@ -113,7 +113,7 @@ public class ScrabbleManager : MonoBehaviour
         WWW www = new WWW(profilepath);
         yield return www;
         Sprite spr = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
-        playerimg.GetComponent<Image>().sprite = spr;
+        playerimg.sprite = spr;
     }
    
 }
