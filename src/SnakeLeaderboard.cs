@@ -35,9 +35,9 @@ public class Snakeleaderboard : MonoBehaviour
         string token = PlayerPrefs.GetString("bearertoken");
         // The market ID is taken from a saved preference and added to the path as it is, so an
         // empty value asks for the base path.
-        string markettId = PlayerPrefs.GetString("active-snake-market-id");
+        string marketId = PlayerPrefs.GetString("active-snake-market-id");
 
-        string uri = "https://staging.gamesite.example/restapi/api/v1/snake-get-leaderboard/" + markettId;
+        string uri = "https://staging.gamesite.example/restapi/api/v1/snake-get-leaderboard/" + marketId;
         Debug.Log("uri" + uri);
         using (UnityWebRequest request = UnityWebRequest.Get(uri))
         {
@@ -117,7 +117,7 @@ public class Snakeleaderboard : MonoBehaviour
         yield return www;
         UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(www.texture, new
         UnityEngine.Rect(0, 0, www.texture.width, www.texture.height), new Vector2(.5f, .5f), 100);
-        playerimg.GetComponent<UnityEngine.UI.Image>().sprite = sprite;
+        playerimg.sprite = sprite;
         www.Dispose();
     }
     [Serializable]
