@@ -31,10 +31,10 @@ public class RalraviaInbox : MonoBehaviour
     IEnumerator Start()
     {  
         // The messages are marked read only once the list has been fetched.
-        yield return StartCoroutine(getscrbinbox());
-        StartCoroutine(changescrbinboxstatus());
+        yield return StartCoroutine(getinbox());
+        StartCoroutine(changeinboxstatus());
     }
-    IEnumerator getscrbinbox()
+    IEnumerator getinbox()
     {
         Loader.SetActive(true);
         string bearertoken = PlayerPrefs.GetString("bearertoken");
@@ -59,20 +59,20 @@ public class RalraviaInbox : MonoBehaviour
                     ralraviainbox = transform.GetChild(0).gameObject;
                     for (int i = 0; i < N["data"].Count; i++)
                     {
-                        var scrbmsgcontent = N["data"][i];
-                        string scrbmsg = scrbmsgcontent["message"].Value;
-                        string scrbdate = scrbmsgcontent["created_at"].Value;
-                        string scrbreadmsg = scrbmsgcontent["is_read"].Value;
+                        var msgcontent = N["data"][i];
+                        string message = msgcontent["message"].Value;
+                        string date = msgcontent["created_at"].Value;
+                        string readmsg = msgcontent["is_read"].Value;
                         ScrbMsg.Add(new bazInbox()
                         {
 
-                           msg = scrbmsg,
-                           datetime = scrbdate,
-                           is_read = scrbreadmsg,
+                           msg = message,
+                           datetime = date,
+                           is_read = readmsg,
                         });
                         GameObject g = Instantiate(ralraviainbox, transform);
                         // The row's first child must carry a TMP_Text for the message.
-                        g.transform.GetChild(0).gameObject.GetComponent<TMP_Text>().text = scrbmsg;
+                        g.transform.GetChild(0).gameObject.GetComponent<TMP_Text>().text = message;
                     }
                    // Removes the template after cloning so only real messages are listed.
                    Destroy(ralraviainbox);
@@ -82,7 +82,7 @@ public class RalraviaInbox : MonoBehaviour
         Loader.SetActive(false);
     }
 
-    IEnumerator changescrbinboxstatus()
+    IEnumerator changeinboxstatus()
     {
         
         string bearertoken = PlayerPrefs.GetString("bearertoken");
