@@ -210,12 +210,12 @@ public class Bankdetails : MonoBehaviour
         string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/save-user-bank-details";
 
-        WWWForm form4 = new WWWForm();
-        form4.AddField("holder_name", holdername.text);
-        form4.AddField("account_number", acountnumber.text);
-        form4.AddField("ifsc_code", ifsccode.text);
+        WWWForm form = new WWWForm();
+        form.AddField("holder_name", holdername.text);
+        form.AddField("account_number", acountnumber.text);
+        form.AddField("ifsc_code", ifsccode.text);
 
-        using (UnityWebRequest request = UnityWebRequest.Post(url, form4))
+        using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             request.SetRequestHeader("Authorization", bearertoken);
 
@@ -265,14 +265,14 @@ public class Bankdetails : MonoBehaviour
         string bearertoken = PlayerPrefs.GetString("bearertoken");
         string url = "https://staging.gameportal.example/restapi/api/v1/widthdraw-amount";
 
-        WWWForm form4 = new WWWForm();
-        form4.AddField("holder_name", holdername.text);
-        form4.AddField("account_number", acountnumber.text);
-        form4.AddField("ifsc_code", ifsccode.text);
-        form4.AddField("email", email.text);
-        form4.AddField("withdrawal_amount", amount.text);
+        WWWForm form = new WWWForm();
+        form.AddField("holder_name", holdername.text);
+        form.AddField("account_number", acountnumber.text);
+        form.AddField("ifsc_code", ifsccode.text);
+        form.AddField("email", email.text);
+        form.AddField("withdrawal_amount", amount.text);
 
-        using (UnityWebRequest request = UnityWebRequest.Post(url, form4))
+        using (UnityWebRequest request = UnityWebRequest.Post(url, form))
         {
             request.SetRequestHeader("Authorization", bearertoken);
 
