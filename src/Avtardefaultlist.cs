@@ -149,13 +149,13 @@ public class Avtardefaultlist : MonoBehaviour
     /// </summary>
     IEnumerator loadimage(string imgurl, GameObject g)
     {
-        GameObject extra = g.transform.GetComponent<Image>().gameObject;
+        GameObject image = g.transform.GetComponent<Image>().gameObject;
         WWW www = new WWW(imgurl);
         yield return www;
         Texture2D texture = www.texture;
         www.Dispose();
         // Pivot at the centre, 100 pixels per unit.
-        extra.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+        image.GetComponent<Image>().sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
 
 
