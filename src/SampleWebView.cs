@@ -35,7 +35,7 @@ public class SampleWebView : MonoBehaviour
     {
         Loader.SetActive(true);
         string userid = PlayerPrefs.GetString("userid");
-        Url = "https://staging.playzone.example/payment/pay?amount=" + payableamount.text + "&userid=" + userid;
+        Url = RootBazConstants.paymenturl + "pay?amount=" + payableamount.text + "&userid=" + userid;
         webViewObject = (new GameObject("WebViewObject")).AddComponent<WebViewObject>();
         webViewObject.Init(
             cb: (msg) =>
@@ -66,7 +66,7 @@ public class SampleWebView : MonoBehaviour
             },
             ld: (msg) =>
             {
-                string successUrl = "https://staging.playzone.example/payment/success";
+                string successUrl = RootBazConstants.paymenturl + "success";
                 if (msg == successUrl)
                 {
                     WebClose();

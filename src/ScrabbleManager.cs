@@ -43,7 +43,7 @@ public class ScrabbleManager : MonoBehaviour
     {
         string bearertoken = PlayerPrefs.GetString("bearertoken");
         string market_id = PlayerPrefs.GetString("active-scrabble-market-id");
-        var uri = "https://staging.playzone.example/restapi/api/v1/scrb-get-leaderboard/" + market_id;
+        var uri = RootBazConstants.baseurl + "scrb-get-leaderboard/" + market_id;
         Debug.Log("uri" + uri);
         using (UnityWebRequest request = UnityWebRequest.Get(uri))
         {

@@ -42,7 +42,7 @@ public class ScrbAwardList : MonoBehaviour
         Loader.SetActive(true);
         string bearertoken = PlayerPrefs.GetString("bearertoken");
 
-        string uri = "https://staging.playzone.example/restapi/api/v1/scrb-my-winning-list";
+        string uri = RootBazConstants.baseurl + "scrb-my-winning-list";
         using (UnityWebRequest request = UnityWebRequest.Get(uri))
         {
             request.SetRequestHeader("Authorization", bearertoken);

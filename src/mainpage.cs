@@ -35,7 +35,7 @@ public class mainpage : MonoBehaviour
     {
         Loader.SetActive(true);
         string bearertoken = PlayerPrefs.GetString("bearertoken");
-        string uri = "https://staging.playzone.example/restapi/api/v1/required-user-profile-fields";
+        string uri = RootBazConstants.baseurl + "required-user-profile-fields";
         using (UnityWebRequest request = UnityWebRequest.Get(uri))
         {
             request.SetRequestHeader("Authorization", bearertoken);
@@ -117,7 +117,7 @@ public class mainpage : MonoBehaviour
     {
         Loader.SetActive(true);
         string bearertoken = PlayerPrefs.GetString("bearertoken");
-        string uri = "https://staging.playzone.example/restapi/api/v1/get-user-profile";
+        string uri = RootBazConstants.baseurl + "get-user-profile";
         using (UnityWebRequest request = UnityWebRequest.Get(uri))
         {
             request.SetRequestHeader("Authorization", bearertoken);
@@ -200,7 +200,7 @@ public class mainpage : MonoBehaviour
     {
         Loader.SetActive(true);
         string bearertoken = PlayerPrefs.GetString("bearertoken");
-        string uri = "https://staging.playzone.example/restapi/api/v1/update-required-user-profile-fields";
+        string uri = RootBazConstants.baseurl + "update-required-user-profile-fields";
         WWWForm form = new WWWForm();
         if (requiredtextfield=="name")
         {
@@ -259,7 +259,7 @@ public class mainpage : MonoBehaviour
     {
         string bearertoken = PlayerPrefs.GetString("bearertoken");
 
-        string uri = "https://staging.playzone.example/restapi/api/v1/users-inbox-count";
+        string uri = RootBazConstants.baseurl + "users-inbox-count";
         using (UnityWebRequest request = UnityWebRequest.Get(uri))
         {
             request.SetRequestHeader("Authorization", bearertoken);
